@@ -197,6 +197,7 @@ public class GPSSaveGame : MonoBehaviour
     public void SaveNow()
     {
         if (DEBUG) Debug.Log("SaveNow called");
+        if (_cloudInitialized && !iCloudDisabled()) ActionNewGameSaveRequest();
     }
     /// <summary>
     /// Passing false does nothing here; turning on uploads the current state before pulling the

@@ -56,7 +56,7 @@ public class GhostLoadingPopUp : MonoBehaviour
     {
         // After 2 s the text switches, and after 3 s the track starts, only when no UIController
         // exists.
-        if (_levelId > 0)
+        if (_levelId >= 0)
         {
             _fakeLoading += Time.deltaTime;
 

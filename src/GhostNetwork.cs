@@ -5,7 +5,6 @@ using System.Globalization;
 using System.Text;
 using MiniJSON;
 using UnityEngine;
-using UnityEngine.Networking;
 
 public class GhostNetwork : MonoBehaviour {
 

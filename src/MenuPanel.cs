@@ -21,7 +21,7 @@ public class MenuPanel : MonoBehaviour {
 	/// Activate the specified enable.
 	/// </summary>
 	/// <param name="enable">If set to <c>true</c> enable.</param>
-	public virtual void Activate(bool enable) {
+	public virtual void Activate(bool enable = true) {
 		IsActive = enable;
 		if (ActiveContent != null) {
 			ActiveContent.SetActive(enable);
@@ -31,7 +31,7 @@ public class MenuPanel : MonoBehaviour {
 		if (IsActive && Inputs != null && Inputs.InObjects != null && Inputs.InObjects.Length > 0 && !(CustomInputController.Instance == null)) {
 			CustomInputController.Instance.SetCurrentButtons(this, 0);
 			// A main-type panel clears every other stacked input panel.
-			if (Inputs.InMenu == CustomInputController.InputButtons.InputType.Main) {
+			if (Inputs.InMenu == CustomInputController.InputMenu.Main) {
 				CustomInputController.Instance.ClearAllExceptMain();
 			}
 		}

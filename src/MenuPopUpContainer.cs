@@ -245,6 +245,9 @@ public class MenuPopUpContainer : MonoBehaviour
         if (DeviceSettings.RunningOnTV) return;
         // Recorded once, and never on TV, so later calls return early.
         GameDataController.Save(true, "GEND");
+        GameEndPopup.Open();
+        GameEndPopup.GetComponent<MenuPanel>().Activate(true);
+        PopUpCamera.enabled = true;
     }
 
     public void ShowNoInternet()
@@ -345,6 +348,9 @@ public class MenuPopUpContainer : MonoBehaviour
 
     public void OpenGhostShare()
     {
+        GhostSharePopup.Open();
+        GhostSharePopup.GetComponent<MenuPanel>().Activate(true);
+        PopUpCamera.enabled = true;
     }
 
     public void OpenGhostLoading()

@@ -171,6 +171,7 @@ public class SettingsUI : MonoBehaviour
 
     public void RestorePurhcases()
     {
+        UnityIAPManager.Instance.RestorePurchases();
     }
 
     public void TwitterButton()

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityStandardAssets.Utility;
-using UnityStandardAssets.Vehicles.Car;
 
 /// <summary>
 /// Per-track SpeedValue set in the Inspector.

@@ -1,6 +1,5 @@
 using TapticPlugin;
 using UnityEngine;
-using UnityStandardAssets.Vehicles.Car;
 
 public class TrackTrigger : MonoBehaviour
 {

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityStandardAssets.Vehicles.Car;
 
 /// <summary>
 /// Shows its tutorial once per object. Any car-tagged collider sets it off, not only player 1.

@@ -1,0 +1,9 @@
+public enum MenuType
+{
+    Main,
+    Options,
+    Achievements,
+    GroupSelection,
+    TrackSelection,
+    Ingame
+}

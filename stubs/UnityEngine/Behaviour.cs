@@ -1,0 +1,23 @@
+// Stand-in for the Unity engine (UnityEngine): Behaviour, a component that can be enabled and disabled.
+
+namespace UnityEngine
+{
+    public class Behaviour : Component
+    {
+        internal bool _enabled = true;
+        internal bool _enableNotified;
+        internal bool _started;
+
+        public bool enabled
+        {
+            get { return _enabled; }
+            set
+            {
+                if (_enabled == value) return;
+                _enabled = value;
+                EngineHost.EnabledChanged(this);
+            }
+        }
+        public bool isActiveAndEnabled { get { return _enabled && _gameObject != null && _gameObject.activeInHierarchy; } }
+    }
+}
