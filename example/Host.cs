@@ -74,7 +74,7 @@ namespace Example
     {
         public const string GhostHost = "ghostshare.example";
 
-        public const string Help = "commands: wait S | click NAME | press NAME | hold NAME | release NAME | axis NAME VALUE | screen | inspect NAME[.member...] | gizmos | net on|off | open URL | quit";
+        public const string Help = "commands: wait S | click NAME | press NAME | hold NAME | release NAME | axis NAME VALUE | screen | inspect NAME[.member...] | gizmos | net on|off | answer yes|no | open URL | quit";
 
         static HostSettings _settings;
         static int _errors;
@@ -104,73 +104,84 @@ namespace Example
         public static bool Execute(string line, TextWriter output)
         {
             line = (line ?? string.Empty).Trim();
+            if (_settings != null && _settings.Echo && line.Length > 0) output.WriteLine("> " + line);
             if (line.Length == 0 || line.StartsWith("#")) return true;
-            if (_settings != null && _settings.Echo) output.WriteLine("> " + line);
             var space = line.IndexOf(' ');
             var command = space < 0 ? line : line.Substring(0, space);
             var arg = space < 0 ? string.Empty : line.Substring(space + 1).Trim();
             var frames = 1;
-            switch (command)
+            try
             {
-                case "wait":
-                    float seconds;
-                    if (!float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds))
-                    {
-                        output.WriteLine("wait needs seconds");
+                switch (command)
+                {
+                    case "wait":
+                        float seconds;
+                        if (!float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out seconds))
+                        {
+                            output.WriteLine("wait needs seconds");
+                            break;
+                        }
+                        frames = Math.Max(1, (int)Math.Round(seconds / EngineHost.FrameTime));
                         break;
-                    }
-                    frames = Math.Max(1, (int)Math.Round(seconds / EngineHost.FrameTime));
-                    break;
-                case "click":
-                    Click(arg, output);
-                    break;
-                case "press":
-                    SetInput(arg, true);
-                    EngineHost.Step();
-                    SetInput(arg, false);
-                    break;
-                case "hold":
-                case "release":
-                    var held = Walk(false).Select(t => t.GetComponent<Press>()).FirstOrDefault(p => p != null && p.name == arg);
-                    if (held != null) held.Set(command == "hold");
-                    else SetInput(arg, command == "hold");
-                    break;
-                case "axis":
-                    var parts = arg.Split(' ');
-                    float value;
-                    if (parts.Length != 2 || !float.TryParse(parts[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value))
-                    {
-                        output.WriteLine("axis needs NAME VALUE");
+                    case "click":
+                        Click(arg, output);
                         break;
-                    }
-                    Input.SetAxis(parts[0], value);
-                    break;
-                case "screen":
-                    Screen(output);
-                    break;
-                case "inspect":
-                    Inspect(arg, output);
-                    break;
-                case "gizmos":
-                    DrawGizmos(output);
-                    break;
-                case "net":
-                    Application.internetReachability = arg == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
-                    output.WriteLine("net " + (arg == "off" ? "off" : "on"));
-                    break;
-                case "open":
-                    AppController.OpenURL(arg);
-                    break;
-                case "quit":
-                    EngineHost.Quit();
-                    output.WriteLine("quit");
-                    return false;
-                case "help":
-                    output.WriteLine(Help);
-                    break;
-                default:
-                    output.WriteLine("unknown command " + command + "; " + Help);
-                    break;
+                    case "press":
+                        SetInput(arg, true);
+                        EngineHost.Step();
+                        SetInput(arg, false);
+                        break;
+                    case "hold":
+                    case "release":
+                        var held = Walk(false).Select(t => t.GetComponent<Press>()).FirstOrDefault(p => p != null && p.name == arg);
+                        if (held != null) held.Set(command == "hold");
+                        else SetInput(arg, command == "hold");
+                        break;
+                    case "axis":
+                        var parts = arg.Split(' ');
+                        float value;
+                        if (parts.Length != 2 || !float.TryParse(parts[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out value))
+                        {
+                            output.WriteLine("axis needs NAME VALUE");
+                            break;
+                        }
+                        Input.SetAxis(parts[0], value);
+                        break;
+                    case "screen":
+                        Screen(output);
+                        break;
+                    case "inspect":
+                        Inspect(arg, output);
+                        break;
+                    case "gizmos":
+                        DrawGizmos(output);
+                        break;
+                    case "net":
+                        Application.internetReachability = arg == "off" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
+                        output.WriteLine("net " + (arg == "off" ? "off" : "on"));
+                        break;
+                    case "answer":
+                        AndroidDialog.Answer = arg == "yes" ? AndroidDialogResult.YES : AndroidDialogResult.NO;
+                        output.WriteLine("dialogs answer " + (arg == "yes" ? "yes" : "no"));
+                        break;
+                    case "open":
+                        AppController.OpenURL(arg);
+                        break;
+                    case "quit":
+                        EngineHost.Quit();
+                        output.WriteLine("quit");
+                        return false;
+                    case "help":
+                        output.WriteLine(Help);
+                        break;
+                    default:
+                        output.WriteLine("unknown command " + command + "; " + Help);
+                        break;
+                }
+            }
+            catch (Exception e)
+            {
+                EngineHost.Exceptions.Add(e is TargetInvocationException && e.InnerException != null ? e.InnerException : e);
             }
             for (var i = 0; i < frames && !EngineHost.QuitRequested; i++) EngineHost.Step();
             for (; _errors < EngineHost.Exceptions.Count; _errors++)
@@ -179,6 +190,7 @@ namespace Example
                 var at = (e.StackTrace ?? string.Empty).Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l.Length > 0);
                 output.WriteLine("exception: " + e.GetType().Name + ": " + e.Message + (at != null ? " " + at : string.Empty));
             }
+            if (EngineHost.QuitRequested) EngineHost.Quit();
             output.Flush();
             return !EngineHost.QuitRequested;
         }
@@ -240,7 +252,14 @@ namespace Example
                 return;
             }
             output.WriteLine("clicked " + PathOf(button.transform));
-            button.onClick.Invoke();
+            try
+            {
+                button.onClick.Invoke();
+            }
+            catch (Exception e)
+            {
+                EngineHost.Exceptions.Add(e is TargetInvocationException && e.InnerException != null ? e.InnerException : e);
+            }
         }
 
         /// <summary>
@@ -278,10 +297,19 @@ namespace Example
             while (stack.Count > 0)
             {
                 var t = stack.Pop();
-                if (!includeInactive && !t.gameObject.activeSelf) continue;
+                if (!includeInactive && (!t.gameObject.activeSelf || OutOfView(t))) continue;
                 yield return t;
                 for (var i = t.childCount - 1; i >= 0; i--) stack.Push(t.GetChild(i));
             }
+        }
+
+        /// <summary>
+        /// A menu panel that is not active (MenuPanel.IsActive) is where the menu camera is not.
+        /// </summary>
+        static bool OutOfView(Transform t)
+        {
+            var panel = t.GetComponent<MenuPanel>();
+            return panel != null && panel.ActiveContent != null && !panel.IsActive;
         }
 
         static string PathOf(Transform t)
@@ -331,7 +359,8 @@ namespace Example
                     output.WriteLine(Short(t) + ": " + Flat(text.text));
                 }
                 var mesh = go.GetComponent<TextMesh>();
-                if (mesh != null && !string.IsNullOrEmpty(mesh.text))
+                var renderer = go.GetComponent<Renderer>();
+                if (mesh != null && !string.IsNullOrEmpty(mesh.text) && (renderer == null || renderer.enabled))
                 {
                     output.WriteLine(Short(t) + ": " + Flat(mesh.text));
                 }
@@ -390,7 +419,7 @@ namespace Example
                 }
                 return;
             }
-            output.WriteLine(arg + " = " + Format(value, 0) + (value != null && !Simple(value.GetType()) ? " {" + Fields(value) + "}" : string.Empty));
+            output.WriteLine(arg + " = " + Format(value, 0) + (value != null && !Simple(value.GetType()) && !(value is IEnumerable) ? " {" + Fields(value) + "}" : string.Empty));
         }
 
         static object Member(object value, string name, out bool ok)

@@ -71,14 +71,14 @@ namespace Example
             };
         }
 
-        static Transform Models(GameObject parent, bool meshes)
+        static Transform Models(GameObject parent, bool meshes, string prefix = "")
         {
-            var root = Ui("Models", parent);
+            var root = Ui(parent.name + "Models", parent);
             for (var i = 0; i < CarNames.Length; i++)
             {
                 var model = Ui("CarModel" + i, root);
-                if (meshes) Mesh("Name", model, CarNames[i]);
-                else Txt("Name", model, CarNames[i]);
+                if (meshes) model.AddComponent<TextMesh>().text = prefix + CarNames[i];
+                else model.AddComponent<Text>().text = prefix + CarNames[i];
             }
             return root.transform;
         }
@@ -148,11 +148,16 @@ namespace Example
             main.LoadingCover = PopUps();
         }
 
-        static GameObject PanelObject(string name, GameObject parent, out GameObject content)
+        /// <summary>
+        /// A menu panel: world-space content the camera flies to, and the Active child that its
+        /// MenuPanel turns on while the panel is in view (the scripts that refresh on OnEnable sit
+        /// there). The host's screen lists only panels in view.
+        /// </summary>
+        static GameObject PanelObject(string name, GameObject parent, out GameObject active)
         {
             var go = Ui(name, parent, typeof(Animator));
-            content = Off(Ui("Content", go));
-            Add<MenuPanel>(go).ActiveContent = content;
+            active = Off(Ui("Active", go));
+            Add<MenuPanel>(go).ActiveContent = active;
             return go;
         }
 
@@ -175,16 +180,16 @@ namespace Example
             mc.AchievementsTarget = new Vector3(0f, 8f, -10f);
             mc.GroupTarget = new Vector3(5f, 2f, -10f);
 
-            var home = PanelObject("HomePanel", root, out var hc);
+            var home = PanelObject("HomePanel", root, out _);
             mc.mainPanel = home.GetComponent<Animator>();
-            Txt("Title", hc, "BEST RALLY");
-            var play = Btn("Play", hc, mc.ButtonGroupSelection, "Locale.Play");
-            var cars = Btn("Cars", hc, mc.ButtonCarSelection, "Locale.Cars");
-            var options = Btn("Options", hc, mc.ButtonOptions, "Locale.Options");
-            var achievements = Btn("Achievements", hc, mc.ButtonAchievements, "Locale.Achievements");
-            var shop = Btn("Shop", hc, () => MenuPopUpContainer.Instance.OpenPurchasePopUp(), "Locale.Shop");
+            Txt("Title", home, "BEST RALLY");
+            var play = Btn("Play", home, mc.ButtonGroupSelection, "Locale.Play");
+            var cars = Btn("Cars", home, mc.ButtonCarSelection, "Locale.Cars");
+            var options = Btn("Options", home, mc.ButtonOptions, "Locale.Options");
+            var achievements = Btn("Achievements", home, mc.ButtonAchievements, "Locale.Achievements");
+            var shop = Btn("Shop", home, () => MenuPopUpContainer.Instance.OpenPurchasePopUp(), "Locale.Shop");
             Add<DisableOnAppleTv>(shop.gameObject);
-            Add<DisableOnAppleTv>(Txt("Locale.TvHint", hc).gameObject).Enabler = true;
+            Add<DisableOnAppleTv>(Txt("Locale.TvHint", home).gameObject).Enabler = true;
             Panel(home, InMenu.Main, null, play, cars, options, achievements, shop);
 
             var menuCar = Ui("MenuCar", root);
@@ -192,30 +197,30 @@ namespace Example
             carInMenus.AutoUpdate = true;
             carInMenus.RootTransform = Models(menuCar, true);
 
-            var group = PanelObject("GroupPanel", root, out var gc);
+            var group = PanelObject("GroupPanel", root, out var groupActive);
             mc.groupPanel = group.GetComponent<Animator>();
-            var gsu = Add<GroupSelectionUi>(gc);
+            var gsu = Add<GroupSelectionUi>(groupActive);
             Text Count(string name, GameObject parent, string icon)
             {
                 Txt(name + "Icon", parent, icon);
                 return Txt(name, parent);
             }
-            var c1 = Btn("Chapter1", gc, () => mc.ButtonCupSelection(0), "Locale.Chapter1");
+            var c1 = Btn("Chapter1", group, () => mc.ButtonCupSelection(0), "Locale.Chapter1");
             gsu.StarsCollected1 = Count("Stars1", c1.gameObject, "*");
             gsu.DevStarsCollected1 = Count("DevStars1", c1.gameObject, "dev");
-            var c2 = Btn("Chapter2", gc, () => mc.ButtonCupSelection(1), "Locale.Chapter2");
+            var c2 = Btn("Chapter2", group, () => mc.ButtonCupSelection(1), "Locale.Chapter2");
             gsu.Group2Lock = Ui("Lock2", c2.gameObject);
             gsu.Group2LockCounterText = Count("LockCounter2", gsu.Group2Lock, "(locked) *");
             gsu.Group2Unlock = Ui("Unlock2", c2.gameObject);
             gsu.StarsCollected2 = Count("Stars2", gsu.Group2Unlock, "*");
             gsu.DevStarsCollected2 = Count("DevStars2", gsu.Group2Unlock, "dev");
-            var c3 = Btn("Chapter3", gc, () => mc.ButtonCupSelection(2), "Locale.Chapter3");
+            var c3 = Btn("Chapter3", group, () => mc.ButtonCupSelection(2), "Locale.Chapter3");
             gsu.Group3Lock = Txt("Lock3", c3.gameObject, "(locked)").gameObject;
             gsu.Group3Unlock = Ui("Unlock3", c3.gameObject);
             gsu.StarsCollected3 = Count("Stars3", gsu.Group3Unlock, "*");
             gsu.DevStarsCollected3 = Count("DevStars3", gsu.Group3Unlock, "dev");
-            gsu.ComingSoon = Off(Txt("Locale.ComingSoon", gc).gameObject);
-            var groupBack = Btn("Back", gc, mc.ButtonMenu, "Locale.Back");
+            gsu.ComingSoon = Off(Txt("Locale.ComingSoon", group).gameObject);
+            var groupBack = Btn("Back", group, mc.ButtonMenu, "Locale.Back");
             Panel(group, InMenu.GroupSelection, groupBack, c1, c2, c3, groupBack);
 
             mc.TrackMenu = TrackList(0, root, mc, out mc.trackSelectionPanel);
@@ -228,9 +233,9 @@ namespace Example
 
         static MenuTrackScrollList TrackList(int group, GameObject root, MainController mc, out Animator animator)
         {
-            var panel = PanelObject("TrackPanel" + (group + 1), root, out var content);
-            animator = panel.GetComponent<Animator>();
-            var list = Add<MenuTrackScrollList>(content);
+            var content = PanelObject("TrackPanel" + (group + 1), root, out var active);
+            animator = content.GetComponent<Animator>();
+            var list = Add<MenuTrackScrollList>(active);
             Txt("Chapter", content, Groups[group]);
             var top = Ui("Top", content);
             var back = Btn("Back", top, mc.ButtonMenu, "Locale.Back");
@@ -247,7 +252,7 @@ namespace Example
             list.Scroller = scroller.GetComponent<ScrollRect>();
             list.MenuItem = TrackItem(Ui("Items", scroller));
             list._leaderBoardPanel = Panel(Ui("LeaderboardRow", content), InMenu.LevelSelectLeaderboard, back);
-            list._panel = Panel(panel, InMenu.LevelSelection, back);
+            list._panel = Panel(content, InMenu.LevelSelection, back);
             var effect = Ui("StarEffect", content);
             list.StarEffect = Add<NewStarEffect>(effect);
             list.StarEffect.LevelUnlockEffect = Add<Animator>(Off(Txt("NewStar", effect, "+ *").gameObject));
@@ -279,8 +284,8 @@ namespace Example
             item.LockObject = Txt("Lock", b, "(locked)").gameObject;
             item.CollectableTrackObject = Txt("Collectables", b, "(coins)").gameObject;
             item.DevGhostObject = Txt("DevGhost", b, "(dev ghost beaten)").gameObject;
-            item.LeaderboardObject = Ui("Leaderboard", Ui("LeaderboardHolder", go));
-            item.RankintText = Txt("Rank", Btn("LeaderboardButton", item.LeaderboardObject, item, "ButtonOpenGameCenter").gameObject);
+            item.LeaderboardObject = Ui("Leaderboard", go);
+            item.RankintText = Txt("Rank", Btn("LeaderboardButton", item.LeaderboardObject, item, "ButtonOpenGameCenter", "Locale.Scores").gameObject);
             var gate = Ui("StarGate", go);
             item.StarGateItem = Add<StarGateItem>(gate);
             Txt("Locale.StarGate", gate);
@@ -293,9 +298,9 @@ namespace Example
 
         static Animator Options(GameObject root, MainController mc)
         {
-            var panel = PanelObject("OptionsPanel", root, out var content);
-            var ui = Add<SettingsUI>(content);
-            var menu = Add<OptionsMenu>(content);
+            var content = PanelObject("OptionsPanel", root, out var active);
+            var ui = Add<SettingsUI>(active);
+            var menu = Add<OptionsMenu>(active);
             Txt("Locale.Options", content);
             var audioButton = Btn("Audio", content, () => menu.EnableItem(2), "Locale.Audio");
             var extraButton = Btn("Extra", content, () => menu.EnableItem(3), "Locale.Extra");
@@ -331,21 +336,20 @@ namespace Example
             var extraClose = Btn("ExtraClose", extra, menu.CloseAll, "Locale.Close");
             Panel(extra, InMenu.SettingsExtra, extraClose, haptics, ghost, language, cloud, restore, twitter, facebook, extraClose);
 
-            Panel(panel, InMenu.Settings, back, audioButton, extraButton, credits, back);
-            return panel.GetComponent<Animator>();
+            Panel(content, InMenu.Settings, back, audioButton, extraButton, credits, back);
+            return content.GetComponent<Animator>();
         }
 
         static Animator Achievements(GameObject root, MainController mc)
         {
-            var panel = PanelObject("AchievementsPanel", root, out var content);
-            Txt("Locale.Achievements", content);
-            var back = Btn("Back", content, mc.ButtonMenu, "Locale.Back");
-            var listObject = Ui("List", content);
+            var panel = PanelObject("AchievementsPanel", root, out var listObject);
+            Txt("Locale.Achievements", panel);
+            var back = Btn("Back", panel, mc.ButtonMenu, "Locale.Back");
             var list = Add<MenuAchievementScrollList>(listObject);
-            list.GcButton = Btn("GameCenter", content, list.ButtonOpenAchievements, "Locale.ShowAll").gameObject;
+            list.GcButton = Btn("GameCenter", panel, list.ButtonOpenAchievements, "Locale.ShowAll").gameObject;
             list._topPanel = Panel(panel, InMenu.Achievements, back, back, list.GcButton.transform);
             Panel(listObject, InMenu.Achievements, back);
-            var scroller = Ui("Scroller", listObject, typeof(ScrollRect));
+            var scroller = Ui("Scroller", panel, typeof(ScrollRect));
             list.Scroller = scroller.GetComponent<ScrollRect>();
             var go = Ui("AchievementItem", Ui("Items", scroller), typeof(Button));
             var item = Add<MenuAchievementItem>(go);

@@ -41,9 +41,8 @@ namespace Example
         static GameObject GhostPrefab(string name, string prefix)
         {
             var ghost = EngineHost.CreatePrefab(name);
-            var model = EngineHost.CreatePrefab("Model", ghost.transform);
-            var modifier = model.AddComponent<GhostModelModifier>();
-            var root = EngineHost.CreatePrefab("Models", model.transform);
+            var modifier = ghost.AddComponent<GhostModelModifier>();
+            var root = EngineHost.CreatePrefab(name + "Models", ghost.transform);
             modifier.RootTransform = root.transform;
             for (var i = 0; i < CarNames.Length; i++)
             {
@@ -110,11 +109,11 @@ namespace Example
             Mesh("GoalText", goalText, string.Empty);
 
             var props = Obj("Props", root);
-            var barrel = At(Obj("Barrel", props), 3f, 0.01f, goal * 0.3f);
+            var barrel = At(Obj("Barrel", props), 1.6f, 0.01f, goal * 0.3f);
             Add<Rigidbody>(barrel).useGravity = false;
             Box(barrel, new Vector3(0f, 0.5f, 0f), Vector3.one, false);
             Add<ResetDynamicObstacles>(barrel);
-            var cone = At(Obj("Cone", props), -3f, 0.01f, goal * 0.5f);
+            var cone = At(Obj("Cone", props), -1.6f, 0.01f, goal * 0.5f);
             var coneBody = Add<Rigidbody>(cone);
             coneBody.useGravity = false;
             Box(cone, new Vector3(0f, 0.5f, 0f), Vector3.one, false);
@@ -122,7 +121,8 @@ namespace Example
             coneHit.objectRigidbody = coneBody;
             coneHit.enableTheseOnHit = new[] { Off(Mesh("Sparks", cone, "*crash*").gameObject) };
             coneHit.enableTheseOnHide = new GameObject[0];
-            coneHit.hideThese = new[] { Obj("ConeModel", cone, typeof(MeshRenderer)) };
+            coneHit.hideThese = new[] { Mesh("ConeModel", cone, "(cone)").gameObject };
+            Add<MeshRenderer>(coneHit.hideThese[0]);
             var water = At(Obj("Water", props), -9f, 0f, goal / 2f);
             Box(water, new Vector3(0f, 1f, 0f), new Vector3(4f, 4f, goal + 30f), true);
             Add<KillTrigger>(water);
@@ -140,8 +140,8 @@ namespace Example
             for (var i = 0; i < data.Coins; i++)
             {
                 var coin = At(Obj("Coin" + (i + 1), props), 0f, 0.01f, 6f + (goal - 6f) * i / (data.Coins - 1));
-                var model = Obj("CoinModel", coin, typeof(MeshRenderer));
-                Mesh("Shape", model, "(coin)");
+                var model = Mesh("CoinModel", coin, "(coin)").gameObject;
+                Add<MeshRenderer>(model);
                 var sparkle = Off(Mesh("Sparkle", coin, "+1").gameObject);
                 if (i == data.Coins / 2)
                 {

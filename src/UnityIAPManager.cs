@@ -84,10 +84,8 @@ public class UnityIAPManager : MonoBehaviour, IStoreListener
 
         if (id == UnlockAllId)
         {
-            // The bundle opens chapter 3 as well, since the chapter pop-up offers it beside the chapter.
             CarModifier.Instance.UnlockAllCars();
             if (carUi != null) carUi.PurhaseAllCompleted();
-            UnlockChapter3();
         }
         else if (id == ChapterId)
         {

@@ -79,6 +79,9 @@ namespace UnityEngine
         public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
         public T GetComponentInChildren<T>(bool includeInactive)
         {
+            // As in Unity, the object's own components are found even while it is inactive.
+            var own = GetComponent(typeof(T));
+            if (own != null) return (T)(object)own;
             var l = new List<T>();
             Collect(l, true, includeInactive, true);
             return l.Count > 0 ? l[0] : default(T);
