@@ -304,12 +304,15 @@ namespace Example
         }
 
         /// <summary>
-        /// A menu panel that is not active (MenuPanel.IsActive) is where the menu camera is not.
+        /// A menu panel that is not active (MenuPanel.IsActive) is where the menu camera is not; a
+        /// pop-up that was never opened rests in its closed animator state.
         /// </summary>
         static bool OutOfView(Transform t)
         {
             var panel = t.GetComponent<MenuPanel>();
-            return panel != null && panel.ActiveContent != null && !panel.IsActive;
+            var popup = t.GetComponent<Animator>();
+            return panel != null && panel.ActiveContent != null && !panel.IsActive
+                || t.GetComponent<Ricimi.Popup>() != null && popup != null && !popup.GetCurrentAnimatorStateInfo(0).IsName("Open");
         }
 
         static string PathOf(Transform t)

@@ -55,6 +55,7 @@ public class CarModifierUi : MonoBehaviour
         {
             CustomInputController.Instance.SetCurrentButtons(_panel);
         }
+        OnEnable();
     }
 
     private static void SetContent(CarItem ci, Car car, int i, int starbaCount, int stickerCount)

@@ -176,6 +176,7 @@ public class UIController : MonoBehaviour
     {
         StopAllCoroutines();
         ClosePause();
+        CustomInputController.Instance.ClearIngamePopUps();
         Time.timeScale = 1f;
         if (GhostNetwork.Instance != null) GhostNetwork.Instance.ClearGhost();
         GameModeController.Instance.DevModeEnabled = false;
