@@ -160,6 +160,8 @@ public class TrackController : MonoBehaviour
 
     private void CheckBestLap()
     {
+        if (SceneLoader.Instance.Current != null && SceneLoader.Instance.Current.Storage != null)
+            BestTime = SceneLoader.Instance.Current.Storage.GetBestTime();
         // A best time under 0.1 counts as no record yet.
         if (Math.Abs(BestTime) < 0.1f || LapTime < BestTime)
         {
