@@ -304,14 +304,15 @@ namespace Example
         }
 
         /// <summary>
-        /// A menu panel that is not active (MenuPanel.IsActive) is where the menu camera is not; a
-        /// pop-up that was never opened rests in its closed animator state.
+        /// A menu panel that is not active (MenuPanel.IsActive), or whose off animation played last,
+        /// is where the menu camera is not; a pop-up that was never opened rests in its closed
+        /// animator state.
         /// </summary>
         static bool OutOfView(Transform t)
         {
             var panel = t.GetComponent<MenuPanel>();
             var popup = t.GetComponent<Animator>();
-            return panel != null && panel.ActiveContent != null && !panel.IsActive
+            return panel != null && panel.ActiveContent != null && (!panel.IsActive || popup.GetCurrentAnimatorStateInfo(0).IsName("HomeOff") || popup.GetCurrentAnimatorStateInfo(0).IsName("OptionsOff"))
                 || t.GetComponent<Ricimi.Popup>() != null && popup != null && !popup.GetCurrentAnimatorStateInfo(0).IsName("Open");
         }
 

@@ -95,7 +95,7 @@ public class CarController : MonoBehaviour
     {
         if (playerNumber != 1) return 0f;
         var steer = (_right ? 1f : 0f) - (_left ? 1f : 0f);
-        return steer != 0f ? steer : Mathf.Clamp(Input.GetAxis("Horizontal"), -1f, 1f);
+        return steer != 0f ? steer : -Mathf.Clamp(Input.GetAxis("Horizontal"), -1f, 1f);
     }
 
     /// <summary>

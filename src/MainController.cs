@@ -308,6 +308,7 @@ public class MainController : ControllerBase {
 	}
 
 	private void ActivatePanel(Animator panel, string animationName) {
+		StopAllCoroutines();
 		panel.gameObject.SetActive(true);
 		EnablePanel(panel.gameObject);
 		// Every non-home panel turns the home panel's content off so only one panel takes input.

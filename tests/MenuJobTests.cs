@@ -84,7 +84,7 @@ namespace Tests
         public void OptionsSetVolumeGhostAndLanguageAndAreSaved()
         {
             var s = new Session();
-            var audio = s.Do("wait 2.5", "click Options", "click Audio", "click Music", "click Music", "screen");
+            var audio = s.Do("wait 2.5", "click Options", "click Back", "click Options", "wait 0.5", "click Audio", "click Music", "click Music", "screen");
             Assert.Matches(@"\[Music\] Music I\n", audio);
             Assert.Equal(-20f, Music());
             var urls = new StringWriter();

@@ -155,7 +155,8 @@ namespace Tests
             var hint = s.Do("wait 4.5", "press Left", "screen");
             Assert.Contains("TutorialInfo/Locale.TutorialRight: Steer right", hint);
             Assert.DoesNotContain("Time/Sec: 00", hint);
-            Assert.DoesNotContain("Steer right", s.Do("press Right", "screen"));
+            Assert.DoesNotContain("Steer right", s.Do("axis Horizontal -1", "wait 0.5", "screen"));
+            Assert.True(GameObject.Find("Car").transform.position.x > 0f);
         }
 
         [Fact]
