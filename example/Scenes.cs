@@ -52,6 +52,8 @@ namespace Example
                 EngineHost.RegisterScene(Tracks[i].Scene, i + 2, () => Track(id));
             }
             EngineHost.RegisterScene("Demo", Tracks.Length + 2, Demo);
+            // The lists read the pad's Up/Down before the input controller marks the frame's move used.
+            EngineHost.ExecutionOrder[typeof(CustomInputController)] = 100;
         }
 
         static void Splash()

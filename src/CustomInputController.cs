@@ -136,7 +136,7 @@ public class CustomInputController : MonoBehaviour
     /// 1 scrolls the list down, 0 scrolls it up, and -1 means nothing is pending. Update acts on it
     /// once, then sets it to -1.
     /// </summary>
-    private int swipe = 0;
+    private int swipe = -1;
 
     public void ClearHighlightedButtons()
     {
@@ -153,7 +153,7 @@ public class CustomInputController : MonoBehaviour
     private bool IsValidButton(int i)
     {
         return currentButtons.InObjects[i] != null
-            && currentButtons.InObjects[i].activeSelf
+            && currentButtons.InObjects[i].activeInHierarchy
             && currentButtons.InObjects[i].GetComponent<Button>() != null
             && currentButtons.InObjects[i].GetComponent<Button>().interactable;
     }
@@ -210,7 +210,7 @@ public class CustomInputController : MonoBehaviour
             if(currentButtons.InObjects[selected] != null)
             {
                 //Arr. på bilmenyn
-                if(currentButtons.InObjects[selected].activeSelf)
+                if(currentButtons.InObjects[selected].activeInHierarchy)
                 {
                     if(currentButtons.InObjects[selected].GetComponent<Button>() == null || currentButtons.InObjects[selected].GetComponent<Button>().interactable)
                     {

@@ -106,9 +106,19 @@ namespace Tests
             s.Do("answer yes", "press Cancel", "wait 0.5");
             Assert.True(EngineHost.QuitRequested);
 
-            var tv = new Session(o => o.Platform = RuntimePlatform.tvOS).Do("wait 2.5", "screen");
-            Assert.Contains("Locale.TvHint", tv);
-            Assert.DoesNotContain("[Shop]", tv);
+            const string Row = "inspect CustomInputController.CustomInputController.currentButtons.InMenu";
+            s = new Session();
+            s.Do("wait 2.5", "press Submit", "wait 0.5", "press Submit", "wait 0.5");
+            Assert.Contains("= LevelSelectLeaderboard", s.Do("press Down", "wait 0.2", Row));
+            Assert.Contains("= LevelSelection", s.Do("press Up", "wait 0.2", Row));
+            Assert.Contains("LoadingCover/Locale.Loading", s.Do("press Submit", "wait 0.5", "screen"));
+
+            var tv = new Session(o => o.Platform = RuntimePlatform.tvOS);
+            var home = tv.Do("wait 2.5", "screen");
+            Assert.Contains("Locale.TvHint", home);
+            Assert.DoesNotContain("[Shop]", home);
+            tv.Do("click Options", "click Extra", "wait 0.5", "press Down", "wait 0.1", "press Down", "wait 0.1", "press Down", "wait 0.1");
+            Assert.Equal(7, CustomInputController.Instance.GetSelected());
         }
 
         [Fact]

@@ -171,7 +171,7 @@ namespace Tests
                 s.Do(input);
                 return s.Do("wait 0.5", "inspect CustomInputController.CustomInputController.panelStack.Count").Split('=')[1].Trim() + " " + UnityEngine.Object.FindObjectOfType<MainController>().CurrentMenu;
             }
-            Assert.Equal("4 TrackSelection", At("wait 2.5", "click Play", "click Chapter1"));
+            Assert.Equal("3 TrackSelection", At("wait 2.5", "click Play", "click Chapter1"));
             Assert.Equal("2 GroupSelection", At("press Cancel"));
             Assert.Equal("1 Main", At("press Cancel"));
             Assert.Null(AndroidDialog.Last);

@@ -1,6 +1,7 @@
 // Stand-in for the Unity engine (UnityEngine): EngineHost, the host's side of the engine (scenes, frame loop, messages, destruction).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine.SceneManagement;
 
@@ -14,6 +15,8 @@ namespace UnityEngine
         public static float FrameTime = 1 / 60f;
         public static bool QuitRequested { get; internal set; }
         public static readonly List<Exception> Exceptions = new List<Exception>();
+        /// <summary>The project's script execution order: scripts of a lower number update first, unlisted ones at 0.</summary>
+        public static readonly Dictionary<Type, int> ExecutionOrder = new Dictionary<Type, int>();
 
         static readonly List<Registered> registered = new List<Registered>();
         static readonly List<SceneData> scenes = new List<SceneData>();
@@ -141,7 +144,7 @@ namespace UnityEngine
 
         static void StartPass()
         {
-            foreach (var c in ActiveComponents())
+            foreach (var c in ActiveComponents().OrderBy(c => ExecutionOrder.TryGetValue(c.GetType(), out var order) ? order : 0))
                 if (c is MonoBehaviour b && !b._started && b._enabled && b._awoken && !b._destroyed && b._gameObject._activeNotified)
                 {
                     b._started = true;
@@ -151,7 +154,7 @@ namespace UnityEngine
 
         static void Phase(string message)
         {
-            foreach (var c in ActiveComponents())
+            foreach (var c in ActiveComponents().OrderBy(c => ExecutionOrder.TryGetValue(c.GetType(), out var order) ? order : 0))
                 if (c is MonoBehaviour b && b._started && b._enabled && !b._destroyed && b._gameObject._activeNotified)
                     CallMethod(b, message, null, false);
         }
