@@ -191,6 +191,7 @@ public class ChallengeOverUi : MonoBehaviour
     private System.Collections.IEnumerator WaitAndEnable()
     {
         Buttons.SetActive(!ButtonsFailed.activeSelf);
+        SendGhostButton.SetActive(_showGhostShareButton);
 
         if (Buttons.activeSelf)
         {

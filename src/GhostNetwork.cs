@@ -139,6 +139,8 @@ public class GhostNetwork : MonoBehaviour {
             var levelDataReceived = Encoding.UTF8.GetString(www.bytes);
             if (string.IsNullOrEmpty(levelDataReceived) || levelDataReceived.Contains("error")) {
                 MenuPopUpContainer.Instance.OpenGhostError(GhostErrorPopUp.GhostError.SendingFailed);
+            } else {
+                ShareSheet.Share(GetShareText() + levelDataReceived);
             }
         }
     }

@@ -116,7 +116,6 @@ public class UIController : MonoBehaviour
         ClosePause();
         Time.timeScale = 1f;
         ChallengeUi.CloseButtons();
-        ChallengeUi.RaceOverUi.DisableEndRoutine();
         TrackController.Instance.RestartChallenge();
         TrackController.Instance.EnableTriggers();
         _car.ResetToStart();
@@ -175,6 +174,7 @@ public class UIController : MonoBehaviour
     public void ButtonToMenu()
     {
         StopAllCoroutines();
+        ChallengeUi.RaceOverUi.DisableEndRoutine();
         ClosePause();
         CustomInputController.Instance.ClearIngamePopUps();
         Time.timeScale = 1f;

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Globalization;
 using System.Net;
 using System.Net.Sockets;
@@ -38,8 +40,22 @@ namespace Tests
 
         string Upload(GhostShareServer server)
         {
-            RaceDustyStart(new Session(o => o.GhostServer = server.BaseUrl), "click SendGhost", "wait 0.5");
-            Assert.NotNull(_storedId);
+            var s = new Session(o => o.GhostServer = server.BaseUrl);
+            s.ToTrackList();
+            s.Do("click Dusty Start", "wait 3", "click Pause", "click Restart");
+            s.Do(Drive);
+            var shared = new StringWriter();
+            var stdout = Console.Out;
+            Console.SetOut(shared);
+            try
+            {
+                s.Do("click GhostSharePopup/SendGhost", "wait 0.5");
+            }
+            finally
+            {
+                Console.SetOut(stdout);
+            }
+            Assert.Matches("Share: .* " + Regex.Escape(ShareLink) + _storedId + "\\n", shared.ToString());
             return _storedId;
         }
 
@@ -53,7 +69,7 @@ namespace Tests
                 var s = new Session(o => o.GhostServer = server.BaseUrl);
                 var error = s.Do("wait 2.5", "open " + ShareLink + "nosuch", "wait 0.5", "screen");
                 Assert.Contains("GhostErrorPopup/ErrorText: This ghost cannot be opened", error);
-                s.Do("click GhostErrorPopup/Close", "open " + ShareLink + id, "wait 3.5");
+                s.Do("click GhostErrorPopup/Close", "open " + ShareLink + id, "wait 3.5", "click Pause", "click Restart");
                 Assert.Equal("Track1", SceneLoader.Instance.Current.SceneName);
                 s.Do(Drive);
                 var end = s.Do("screen");
@@ -70,11 +86,15 @@ namespace Tests
         public void BeatingTheDevGhostSavesItAndEarnsASticker()
         {
             var s = new Session();
-            RaceDustyStart(s, "click GhostSharePopup/Close", "click Menu", "wait 1", "click Dusty Start", "wait 0.5", "click RaceDevGhost");
+            RaceDustyStart(s, "click GhostSharePopup/Close", "click Restart");
             s.Do(Drive);
-            var end = s.Do("screen");
-            Assert.Contains("GhostTime/Hundredths: 05", end);
-            Assert.Contains("(popup DevModeBeatenPopup)", end);
+            var offer = s.Do("screen");
+            Assert.Contains("[SendGhost] Send ghost", offer);
+            Assert.Contains("(popup DevModePopup)", offer);
+            s.Do("click RaceDevGhost");
+            s.Do(Drive);
+            Assert.Contains("(popup DevModeBeatenPopup)", s.Do("screen"));
+            Assert.True(SceneLoader.Instance.Current.Storage.DevBeaten);
             var chapters = s.Do("click DevModeBeatenPopup/Close", "click Menu", "wait 1", "click Back", "wait 0.5", "screen");
             Assert.Contains("[Chapter1] Chapter 1 * 3/24 dev 1/8", chapters);
         }

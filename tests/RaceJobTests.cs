@@ -76,6 +76,7 @@ namespace Tests
             Assert.Contains("Info/InfoText: Get one star on the previous track", s.Do("click Pine Loop", "screen"));
             Assert.Contains("Info/InfoText: You need more stars", s.Do("wait 3", "click Red Rock", "screen"));
             Assert.Contains("(popup DevModePopup)", s.Do("click Dusty Start", "screen"));
+            Assert.Contains("GhostTime/Hundredths: 05", s.Do("click RaceDevGhost", "wait 4", "screen"));
         }
 
         [Fact]
