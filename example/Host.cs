@@ -229,23 +229,36 @@ namespace Example
             if (slash > 0)
             {
                 var row = name.Substring(0, slash);
+                bool Under(Transform t, Transform p) { for (; t != null; t = t.parent) if (t == p) return true; return false; }
+                // ROW's row: the lowest object around a thing named or showing ROW that holds a button, shown or not, other than that thing's own.
+                var rows = all.Where(t => t.name == row || t.GetComponents<Text>().Any(x => x.enabled && string.Equals(x.text, row, StringComparison.OrdinalIgnoreCase)))
+                    .Select(a => { var p = a; while (p != null && !p.GetComponentsInChildren<Button>(true).Any(b => !Under(a, b.transform))) p = p.parent; return p; })
+                    .Where(p => p != null).ToList();
                 int Distance(Button b)
                 {
                     var d = 0;
-                    for (var p = b.transform; p != null; p = p.parent, d++) if (Shows(p, row)) return d;
+                    for (var p = b.transform; p != null; p = p.parent, d++) if (rows.Contains(p)) return d;
                     return int.MaxValue;
                 }
                 var near = found.Select(Distance).DefaultIfEmpty(int.MaxValue).Min();
-                found = near == int.MaxValue ? buttons.Where(b => PathOf(b.transform).EndsWith("/" + name)).ToList() : found.Where(b => Distance(b) == near).ToList();
+                found = rows.Count == 0 ? buttons.Where(b => PathOf(b.transform).EndsWith("/" + name)).ToList() : found.Where(b => near != int.MaxValue && Distance(b) == near).ToList();
             }
-            var onTop = found.Where(b => b.GetComponentInParent<Ricimi.Popup>() != null).ToList();
-            if (onTop.Count > 0) found = onTop.Where(b => b.GetComponentInParent<Ricimi.Popup>() == onTop[onTop.Count - 1].GetComponentInParent<Ricimi.Popup>()).ToList();
+            // An open pop-up covers the screen: only the topmost one's buttons take a click. The no-ads
+            // pop-up is a banner in the track list's top bar (its button is one of the bar's pad entries).
+            var top = all.Select(t => t.GetComponent<Ricimi.Popup>()).LastOrDefault(x => x != null && x.name != "NoAdsPopup");
+            var onTop = found.Where(b => top != null && b.GetComponentInParent<Ricimi.Popup>() == top).ToList();
+            if (onTop.Count > 0) found = onTop;
             if (found.Count < nth)
             {
                 output.WriteLine("no button " + name + (nth > 1 ? "#" + nth : string.Empty));
                 return;
             }
             var button = found[nth - 1];
+            if (top != null && button.GetComponentInParent<Ricimi.Popup>() != top)
+            {
+                output.WriteLine("behind " + top.name + ": " + PathOf(button.transform));
+                return;
+            }
             if (!button.IsInteractable())
             {
                 output.WriteLine("disabled " + PathOf(button.transform));

@@ -60,7 +60,7 @@ namespace Example
         {
             var splash = Obj("Splash", null);
             Add<Splash>(splash);
-            Txt("Logo", Ui("Canvas", splash), "BEST RALLY");
+            Txt("Logo", Ui("Canvas", splash), "Rally");
             Obj("SplashCamera", splash, typeof(Camera));
         }
 
@@ -184,7 +184,7 @@ namespace Example
 
             var home = PanelObject("HomePanel", root, out _);
             mc.mainPanel = home.GetComponent<Animator>();
-            Txt("Title", home, "BEST RALLY");
+            Txt("Title", home, "Rally");
             var play = Btn("Play", home, mc.ButtonGroupSelection, "Locale.Play");
             var cars = Btn("Cars", home, mc.ButtonCarSelection, "Locale.Cars");
             var options = Btn("Options", home, mc.ButtonOptions, "Locale.Options");

@@ -15,7 +15,6 @@ public static class GameDataController
             object v = value;
             if (typeof(T) == typeof(int)) writer.Write((int)v);
             else if (typeof(T) == typeof(bool)) writer.Write((bool)v);
-            else if (typeof(T) == typeof(float)) writer.Write((float)v);
             else if (typeof(T) == typeof(string)) writer.Write((string)v ?? string.Empty);
             else throw new NotSupportedException(typeof(T).Name);
         }
@@ -28,7 +27,6 @@ public static class GameDataController
             object v;
             if (typeof(T) == typeof(int)) v = reader.ReadInt32();
             else if (typeof(T) == typeof(bool)) v = reader.ReadBoolean();
-            else if (typeof(T) == typeof(float)) v = reader.ReadSingle();
             else if (typeof(T) == typeof(string)) v = reader.ReadString();
             else throw new NotSupportedException(typeof(T).Name);
             return (T)v;

@@ -153,7 +153,7 @@ namespace Tests
             Assert.True(Volume("Music") < 0.01f);
             Assert.Equal(0.6f, Volume("Music2"));
             Assert.Contains("'Ingame'", Snapshot());
-            s.Do("click Pause", "click Menu", "wait 8");
+            s.Do("press Right", "click Pause", "click Menu", "wait 8");
             Assert.Equal(0.5f, Volume("Music"));
             Assert.True(Volume("Music2") < 0.01f);
             Assert.Contains("'Menu'", Snapshot());

@@ -25,7 +25,7 @@ namespace Tests
         {
             var s = new Session();
             Assert.False(SceneManager.GetSceneByName("Init").isLoaded);
-            Assert.Contains("Canvas/Logo: BEST RALLY", s.Do("wait 0.3", "screen"));
+            Assert.Contains("Canvas/Logo: Rally", s.Do("wait 0.3", "screen"));
             Assert.True(SceneManager.GetSceneByName("Init").isLoaded);
             var home = s.Do("wait 2", "screen", "inspect Music.AudioSource", "inspect TrackPanel1/Active.MenuTrackScrollList._items");
             Assert.DoesNotContain("Logo", home);

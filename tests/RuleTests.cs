@@ -180,9 +180,9 @@ namespace Tests
         }
 
         [Theory]
-        [InlineData("bestrally://open?x=1&f=abc123&y=2", "abc123")]
-        [InlineData("bestrally://open?f=", null)]
-        [InlineData("bestrally://open?id=abc123", null)]
+        [InlineData("rally://open?x=1&f=abc123&y=2", "abc123")]
+        [InlineData("rally://open?f=", null)]
+        [InlineData("rally://open?id=abc123", null)]
         public void ADeepLinkAsksForTheGhostNamedByF(string url, string id)
         {
             var free = new TcpListener(IPAddress.Loopback, 0);
@@ -234,9 +234,9 @@ namespace Tests
             Assert.Contains("Lap/LapTime: 00:06.56", s.Do(Zigzag("wait 3.5").Append("screen").ToArray()));
             s.Do("wait 4");
             Assert.Equal((6.56f, 6.56f), (track.LapTime, Storage("Track3").BestTime50));
-            s.Do("click Restart", "wait 13");
+            s.Do("click GhostSharePopup/Close", "click Restart", "wait 12.98");
             Assert.Equal((6.5f, 6.5f), (track.LapTime, Storage("Track3").BestTime50));
-            s.Do(Zigzag("click Restart", "wait 4"));
+            s.Do(Zigzag("click NoThanks", "click Restart", "wait 4"));
             Assert.Equal((6.6f, 6.5f), (track.LapTime, Storage("Track3").BestTime50));
             new Session(c => { c.SaveFolder = s.SaveFolder; c.StartScene = "Track3"; }).Do(Zigzag("wait 3.5"));
             Assert.Equal((6.56f, 6.5f), (TrackController.Instance.LapTime, Storage("Track3").BestTime50));

@@ -89,25 +89,21 @@ namespace UnityEngine.Purchasing
 
     public static class UnityPurchasing
     {
-        // Test hooks: whether the store takes the money, the prices it reports, and what the account owns.
+        // Test hooks: whether the store takes the money, the price it reports, and what the account owns.
         public static bool PaysPurchases;
         public static string DefaultPrice = "0.99";
-        public static readonly Dictionary<string, string> Prices = new Dictionary<string, string>();
         public static readonly HashSet<string> OwnedProducts = new HashSet<string>();
 
         static UnityPurchasing()
         {
-            EngineHost.OnReset(() => { PaysPurchases = false; Prices.Clear(); OwnedProducts.Clear(); });
+            EngineHost.OnReset(() => { PaysPurchases = false; OwnedProducts.Clear(); });
         }
 
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             var store = new Store(listener);
             foreach (var d in builder.Products)
-            {
-                string price;
-                store.products.Add(new Product(d, new ProductMetadata(Prices.TryGetValue(d.id, out price) ? price : DefaultPrice)));
-            }
+                store.products.Add(new Product(d, new ProductMetadata(DefaultPrice)));
             EngineHost.Post(() => listener.OnInitialized(store, store));
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for the native plug-ins' app controller (SA.IOSNative): the launch URL and universal link come from settings.
+// Stand-in for the native plug-ins' app controller (SA.IOSNative): the launch URL comes from a setting; the host opens no universal link.
 using System;
 using SA.IOSNative.Models;
 using UnityEngine;
@@ -12,27 +12,23 @@ namespace SA.IOSNative.Core
             EngineHost.OnReset(() =>
             {
                 LaunchUrlSetting = string.Empty;
-                UniversalLinkSetting = string.Empty;
                 OnOpenURL = null;
-                OnContinueUserActivity = null;
             });
         }
 
         // The URL the app was opened with; empty means none.
         public static string LaunchUrlSetting { get; set; } = string.Empty;
-        public static string UniversalLinkSetting { get; set; } = string.Empty;
 
         public static event Action<LaunchUrl> OnOpenURL;
-        public static event Action<UniversalLink> OnContinueUserActivity;
+        public static event Action<UniversalLink> OnContinueUserActivity { add { } remove { } }
 
         public static LaunchUrl LaunchUrl => new LaunchUrl(LaunchUrlSetting);
-        public static UniversalLink LaunchUniversalLink => new UniversalLink(UniversalLinkSetting);
+        public static UniversalLink LaunchUniversalLink => new UniversalLink(string.Empty);
 
         public static void Subscribe() { }
 
-        // The host's side: the running app is opened with a URL or resumed by a universal link.
+        // The host's side: the running app is opened with a URL.
         public static void OpenURL(string url) => OnOpenURL?.Invoke(new LaunchUrl(url));
-        public static void ContinueUserActivity(string url) => OnContinueUserActivity?.Invoke(new UniversalLink(url));
     }
 }
 

@@ -51,12 +51,10 @@ public class GP_SnapshotConflict
 
     public GP_Snapshot Snapshot { get; }
     public GP_Snapshot ConflictingSnapshot { get; }
-    public GP_Snapshot Resolved { get; private set; }
 
     // The chosen snapshot is stored in the cloud and then delivered as loaded.
     public void Resolve(GP_Snapshot snapshot)
     {
-        Resolved = snapshot;
         GooglePlaySavedGamesManager.Store(snapshot);
         EngineHost.Post(() => GooglePlaySavedGamesManager.RaiseLoaded(new GP_SpanshotLoadResult(snapshot, "Conflict resolved")));
     }
@@ -99,14 +97,6 @@ public class GooglePlaySavedGamesManager : Singleton<GooglePlaySavedGamesManager
     }
 
     internal static void RaiseLoaded(GP_SpanshotLoadResult result) => ActionGameSaveLoaded?.Invoke(result);
-
-    // A test's own call: another device's snapshot meets this one; the handler must Resolve.
-    public static GP_SnapshotConflict RaiseConflict(GP_Snapshot snapshot, GP_Snapshot conflictingSnapshot)
-    {
-        var conflict = new GP_SnapshotConflict(snapshot, conflictingSnapshot);
-        ActionConflict?.Invoke(conflict);
-        return conflict;
-    }
 
     public void LoadAvailableSavedGames()
     {

@@ -1,6 +1,5 @@
-// Stand-in for the native plug-ins' iCloud key-value store: values kept in memory, answers raised on the next frame.
+// Stand-in for the native plug-ins' iCloud key-value store: the data and the event the game listens to; nothing is stored here.
 using System;
-using System.Collections.Generic;
 using SA.Common.Pattern;
 using UnityEngine;
 
@@ -19,20 +18,10 @@ public class iCloudData
 
 public class iCloudManager : Singleton<iCloudManager>
 {
-    private static readonly Dictionary<string, string> Store = new Dictionary<string, string>();
-
     static iCloudManager()
     {
-        EngineHost.OnReset(() => { Store.Clear(); OnCloudDataReceivedAction = null; });
+        EngineHost.OnReset(() => { OnCloudDataReceivedAction = null; });
     }
 
     public static event Action<iCloudData> OnCloudDataReceivedAction;
-
-    public void SetString(string key, string value) { Store[key] = value; }
-
-    public void RequestDataForKey(string key)
-    {
-        Store.TryGetValue(key, out var value);
-        EngineHost.Post(() => OnCloudDataReceivedAction?.Invoke(new iCloudData(key, value)));
-    }
 }

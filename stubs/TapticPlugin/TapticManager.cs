@@ -1,6 +1,4 @@
-// Stand-in for the TapticPlugin (device haptics): the last feedback asked for is recorded, nothing else.
-using System;
-using UnityEngine;
+// Stand-in for the TapticPlugin (device haptics): the device supports haptics; the feedback asked for does nothing here.
 
 namespace TapticPlugin
 {
@@ -10,20 +8,10 @@ namespace TapticPlugin
 
     public static class TapticManager
     {
-        static TapticManager()
-        {
-            EngineHost.OnReset(() => { Last = null; Supported = true; });
-        }
+        public static bool IsSupport() => true;
 
-        public static bool Supported { get; set; } = true;
+        public static void Impact(ImpactFeedback feedback) { }
 
-        // An ImpactFeedback or NotificationFeedback value; null before any.
-        public static Enum Last { get; private set; }
-
-        public static bool IsSupport() => Supported;
-
-        public static void Impact(ImpactFeedback feedback) { Last = feedback; }
-
-        public static void Notification(NotificationFeedback feedback) { Last = feedback; }
+        public static void Notification(NotificationFeedback feedback) { }
     }
 }

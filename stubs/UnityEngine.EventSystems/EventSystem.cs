@@ -22,11 +22,8 @@ namespace UnityEngine.EventSystems
         // The most recently enabled event system.
         public static EventSystem current => _enabled.Count > 0 ? _enabled[_enabled.Count - 1] : null;
 
-        public GameObject currentSelectedGameObject { get; private set; }
-
         public void SetSelectedGameObject(GameObject selected)
         {
-            currentSelectedGameObject = selected;
         }
 
         protected virtual void OnEnable()

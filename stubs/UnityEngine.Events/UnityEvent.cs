@@ -16,17 +16,12 @@ namespace UnityEngine.Events
         protected List<Delegate> Calls => _calls ??= new List<Delegate>();
 
         protected void Add(Delegate call) { if (call != null) Calls.Add(call); }
-
-        protected void Remove(Delegate call) { Calls.Remove(call); }
-
-        public void RemoveAllListeners() { Calls.Clear(); }
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
 
         public void Invoke()
         {
@@ -39,7 +34,6 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
 
         public void Invoke(T0 arg0)
         {

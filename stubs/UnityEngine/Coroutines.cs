@@ -21,19 +21,9 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { _seconds = seconds; }
     }
 
-    public class WaitForSecondsRealtime : CustomYieldInstruction
-    {
-        readonly float _until;
-        public float waitTime { get; set; }
-        public WaitForSecondsRealtime(float time) { waitTime = time; _until = Time.realtimeSinceStartup + time; }
-        public override bool keepWaiting { get { return Time.realtimeSinceStartup < _until; } }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress { get { return isDone ? 1f : 0f; } }
-        public bool allowSceneActivation { get; set; } = true;
     }
 
     public sealed class Coroutine : YieldInstruction
@@ -115,12 +105,6 @@ namespace UnityEngine
             all.RemoveAll(c => c._done);
         }
 
-        internal static void Stop(MonoBehaviour owner, Coroutine co, IEnumerator routine)
-        {
-            foreach (var c in all)
-                if (c._owner == owner && (c == co || (routine != null && c._root == routine))) c._done = true;
-        }
-
         internal static void StopAll(MonoBehaviour owner)
         {
             foreach (var c in all) if (ReferenceEquals(c._owner, owner)) c._done = true;
@@ -130,8 +114,6 @@ namespace UnityEngine
         {
             invokes.Add(new Inv { owner = owner, method = method, due = Time._time + time, frame = Time.frameCount });
         }
-
-        internal static void CancelInvoke(MonoBehaviour owner) { invokes.RemoveAll(i => ReferenceEquals(i.owner, owner)); }
 
         internal static void TickInvokes()
         {

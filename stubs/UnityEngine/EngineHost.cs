@@ -73,18 +73,6 @@ namespace UnityEngine
 
         public static void Post(Action action) { posts.Add(action); }
 
-        public static List<GameObject> AllLiveObjects()
-        {
-            var l = new List<GameObject>();
-            foreach (var s in AllScenes()) foreach (var r in s.roots) if (!r._destroyed) l.Add(r);
-            return l;
-        }
-
-        public static void Run(float seconds)
-        {
-            for (double t = 0; t < seconds - 1e-6; t += FrameTime) Step();
-        }
-
         public static void Step()
         {
             if (inStep) throw new InvalidOperationException("EngineHost.Step called during a frame");
@@ -135,7 +123,6 @@ namespace UnityEngine
         }
 
         public static void Quit() { Broadcast("OnApplicationQuit", null); }
-        public static void Pause(bool paused) { Broadcast("OnApplicationPause", paused); }
 
         static void Broadcast(string message, object arg)
         {

@@ -117,16 +117,5 @@ namespace UnityEngine
         }
 
         public static GameObject Find(string name) { return EngineHost.FindGameObject(name); }
-        public static GameObject FindWithTag(string tag)
-        {
-            foreach (var go in EngineHost.LiveObjects(true)) if (go._tag == tag) return go;
-            return null;
-        }
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            var l = new List<GameObject>();
-            foreach (var go in EngineHost.LiveObjects(true)) if (go._tag == tag) l.Add(go);
-            return l.ToArray();
-        }
     }
 }

@@ -34,11 +34,9 @@ namespace UnityEngine
         static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         public static string[] joystickNames { get; set; } = new string[0];
-        public static Vector3 mousePosition { get; set; }
 
         public static void SetButton(string buttonName, bool pressed) { buttons.Set(buttonName, pressed); }
         public static void SetKey(KeyCode key, bool pressed) { keys.Set(key, pressed); }
-        public static void SetMouseButton(int button, bool pressed) { mouse.Set(button, pressed); }
         public static void SetAxis(string axisName, float value) { axes[axisName] = value; }
 
         public static bool GetButton(string buttonName) { return buttons.held.Contains(buttonName); }
@@ -61,7 +59,6 @@ namespace UnityEngine
         {
             buttons.Clear(); keys.Clear(); mouse.Clear(); axes.Clear();
             joystickNames = new string[0];
-            mousePosition = Vector3.zero;
         }
     }
 }

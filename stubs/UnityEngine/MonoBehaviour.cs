@@ -6,11 +6,8 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) { return Coroutines.Start(this, routine); }
-        public void StopCoroutine(Coroutine routine) { Coroutines.Stop(this, routine, null); }
-        public void StopCoroutine(IEnumerator routine) { Coroutines.Stop(this, null, routine); }
         public void StopAllCoroutines() { Coroutines.StopAll(this); }
 
         public void Invoke(string methodName, float time) { Coroutines.Invoke(this, methodName, time); }
-        public void CancelInvoke() { Coroutines.CancelInvoke(this); }
     }
 }

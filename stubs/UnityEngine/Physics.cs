@@ -56,7 +56,6 @@ namespace UnityEngine
     public class MeshCollider : Collider
     {
         public Mesh sharedMesh { get; set; }
-        public bool convex { get; set; }
     }
 
     public class Rigidbody : Component
@@ -69,9 +68,7 @@ namespace UnityEngine
         public Vector3 position { get { return transform.position; } set { transform.position = value; } }
         public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { velocity += Scaled(force, mode); }
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { angularVelocity += Scaled(torque, mode); }
-        public void MovePosition(Vector3 position) { transform.position = position; }
         public void MoveRotation(Quaternion rot) { transform.rotation = rot; }
 
         Vector3 Scaled(Vector3 v, ForceMode mode)

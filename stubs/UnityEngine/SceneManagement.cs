@@ -22,7 +22,6 @@ namespace UnityEngine.SceneManagement
         public string name { get { return _data != null ? _data.name : null; } }
         public int buildIndex { get { return _data != null ? _data.buildIndex : -1; } }
         public bool isLoaded { get { return _data != null && _data.loaded; } }
-        public bool IsValid() { return _data != null; }
         public GameObject[] GetRootGameObjects() { return _data != null ? _data.roots.ToArray() : new GameObject[0]; }
 
         public static bool operator ==(Scene a, Scene b) { return a._data == b._data; }
@@ -34,12 +33,6 @@ namespace UnityEngine.SceneManagement
     public static class SceneManager
     {
         public static Scene GetActiveScene() { return new Scene(EngineHost.ActiveScene); }
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded) return false;
-            EngineHost.ActiveScene = scene.Data;
-            return true;
-        }
         public static Scene GetSceneByName(string name) { return new Scene(EngineHost.LoadedScene(name)); }
 
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }

@@ -8,7 +8,6 @@ namespace UnityEngine
         static float _timeScale = 1f;
 
         public static float time { get { return (float)_time; } }
-        public static float unscaledTime { get { return (float)_unscaled; } }
         public static float realtimeSinceStartup { get { return (float)_unscaled; } }
         public static float deltaTime { get { return _inFixed ? fixedDeltaTime : (float)_delta; } }
         public static float unscaledDeltaTime { get { return (float)_unscaledDelta; } }

@@ -21,15 +21,6 @@ namespace UnityEngine
         public int childCount { get { return _children.Count; } }
         public Transform GetChild(int index) { return _children[index]; }
         public IEnumerator GetEnumerator() { return _children.ToArray().GetEnumerator(); }
-        public int GetSiblingIndex() { return _parent != null ? _parent._children.IndexOf(this) : EngineHost.RootOf(_gameObject)._scene.roots.IndexOf(_gameObject); }
-        public void SetSiblingIndex(int index)
-        {
-            if (_parent == null) return;
-            var l = _parent._children;
-            l.Remove(this);
-            l.Insert(System.Math.Max(0, System.Math.Min(index, l.Count)), this);
-        }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
         public Transform Find(string n)
         {
             var t = this;
@@ -54,7 +45,6 @@ namespace UnityEngine
             set { localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value; }
         }
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
-        public Vector3 localEulerAngles { get { return localRotation.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
         public Vector3 lossyScale { get { return _parent == null ? localScale : Vector3.Scale(_parent.lossyScale, localScale); } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
         public Vector3 right { get { return rotation * Vector3.right; } }
@@ -70,7 +60,6 @@ namespace UnityEngine
             var q = _parent == null ? p : _parent.InverseTransformPoint(p);
             return Divide(Quaternion.Inverse(localRotation) * (q - localPosition), localScale);
         }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
         public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
         public void LookAt(Vector3 worldPosition)
         {

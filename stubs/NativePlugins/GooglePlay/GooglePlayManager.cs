@@ -53,7 +53,6 @@ public class GooglePlayManager : Singleton<GooglePlayManager>
         {
             SignInAccepted = false;
             IsConnected = false;
-            LastShown = null;
             Scores.Clear();
             ServiceAchievements.Clear();
             ActionConnectionResultReceived = null;
@@ -65,8 +64,6 @@ public class GooglePlayManager : Singleton<GooglePlayManager>
     // A test's own switch: the player accepts the sign-in.
     public static bool SignInAccepted { get; set; }
     public static bool IsConnected { get; private set; }
-    // The last UI asked for, as there is none to show.
-    public static string LastShown { get; private set; }
 
     public static event Action<GooglePlayResult> ActionConnectionResultReceived;
     public static event Action<GooglePlayResult> ActionAchievementsLoaded;
@@ -127,7 +124,6 @@ public class GooglePlayManager : Singleton<GooglePlayManager>
     static void Show(string ui)
     {
         if (!IsConnected) return;
-        LastShown = ui;
         Debug.Log("Google Play Games UI: " + ui);
     }
 }

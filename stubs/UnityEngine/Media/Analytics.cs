@@ -1,4 +1,4 @@
-// Stand-in for Unity Analytics (UnityEngine.Analytics): CustomEvent recorded in Analytics.Recorded and logged to stderr.
+// Stand-in for Unity Analytics (UnityEngine.Analytics): CustomEvent logged to stderr.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,19 +9,10 @@ namespace UnityEngine.Analytics
 
     public static class Analytics
     {
-        public static readonly List<KeyValuePair<string, IDictionary<string, object>>> Recorded = new List<KeyValuePair<string, IDictionary<string, object>>>();
-
-        static Analytics()
-        {
-            EngineHost.OnReset(() => Recorded.Clear());
-        }
-
         public static AnalyticsResult CustomEvent(string customEventName) { return CustomEvent(customEventName, null); }
         public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
-            var copy = eventData == null ? null : new Dictionary<string, object>(eventData);
-            Recorded.Add(new KeyValuePair<string, IDictionary<string, object>>(customEventName, copy));
-            Console.Error.WriteLine("[Analytics] " + customEventName + (copy == null ? "" : " {" + string.Join(", ", copy.Select(kv => kv.Key + "=" + kv.Value)) + "}"));
+            Console.Error.WriteLine("[Analytics] " + customEventName + (eventData == null ? "" : " {" + string.Join(", ", eventData.Select(kv => kv.Key + "=" + kv.Value)) + "}"));
             return AnalyticsResult.Ok;
         }
     }

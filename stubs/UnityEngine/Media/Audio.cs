@@ -18,14 +18,13 @@ namespace UnityEngine
 
         public bool isPlaying { get { return _playing; } }
         public AudioClip lastOneShot { get; private set; }
-        public float lastOneShotVolume { get; private set; }
         public float delay { get; private set; }
 
         public void Play() { _playing = clip != null; delay = 0f; }
         public void PlayDelayed(float delay) { Play(); this.delay = delay; }
         public void Stop() { _playing = false; }
         public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
-        public void PlayOneShot(AudioClip clip, float volumeScale) { lastOneShot = clip; lastOneShotVolume = volumeScale; }
+        public void PlayOneShot(AudioClip clip, float volumeScale) { lastOneShot = clip; }
     }
 }
 

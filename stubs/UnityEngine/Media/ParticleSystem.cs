@@ -8,12 +8,10 @@ namespace UnityEngine
         [System.NonSerialized] bool _playing;
 
         public bool isPlaying { get { return _playing; } }
-        public int particleCount { get; private set; }
 
         public void Play() { _playing = true; }
         public void Stop() { _playing = false; }
-        public void Clear() { particleCount = 0; }
-        public void Emit(int count) { particleCount = System.Math.Min(m_MaxParticles, particleCount + count); }
+        public void Clear() { }
 
         public MainModule main { get { return new MainModule(this); } }
         public EmissionModule emission { get { return new EmissionModule(this); } }
