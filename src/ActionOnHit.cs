@@ -29,10 +29,10 @@ public class ActionOnHit : ResetObject
         _rot = transform.localRotation;
         _pos = transform.localPosition;
         objectScale = transform.localScale;
-        // The collider is optional here, yet a non-coin hit and Reset both use it.
-        if (GetComponent<Collider>())
+        // The collider may live on a child; a non-coin hit and Reset both use it.
+        if (GetComponentInChildren<Collider>())
         {
-            itemCollider = GetComponent<Collider>();
+            itemCollider = GetComponentInChildren<Collider>();
         }
     }
 
@@ -61,7 +61,7 @@ public class ActionOnHit : ResetObject
                 objectScale.z -= Time.deltaTime;
                 if (objectScale.x < .01f || objectScale.y < .01f || objectScale.z < .01f)
                 {
-                    scaleHiding = false;
+                    gameObject.SetActive(false);
                 }
                 else
                 {
@@ -169,12 +169,9 @@ public class ActionOnHit : ResetObject
     IEnumerator ResetPosition()
     {
         float timer = 0;
-        // The first frame's delta is reused for every step, so the wait depends on that frame's
-        // rate.
-        float delta = Time.deltaTime;
         while (timer <= 1)
         {
-            timer += delta;
+            timer += Time.deltaTime;
             yield return null;
         }
 

@@ -45,7 +45,7 @@ public class AudioController : MonoBehaviour {
 
   public float GetMusicVolume () {
     float vol = 0;
-    audioMixer.GetFloat("EffectsVolume", out vol);
+    audioMixer.GetFloat("MusicVolume", out vol);
     return vol;
   }
 
@@ -86,7 +86,7 @@ public class AudioController : MonoBehaviour {
   }
 
   public void SetAudioOn (bool enable) {
-    Disabled = enable;
+    Disabled = !enable;
   }
 
   public void SwitchMusics(bool toMenu)

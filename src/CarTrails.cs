@@ -63,6 +63,7 @@ public class CarTrails : MonoBehaviour {
 		}
 
 		if (_trailObject == null && enable) {
+			_currentTrailType = trailType;
 			_trailObject = _pool[_poolCounter];
 			_trailObject.transform.parent = transform.parent;
 			_trailObject.transform.localPosition = TrailPrefab.transform.localPosition;

@@ -198,9 +198,6 @@ public class ChallengeOverUi : MonoBehaviour
             Buttons.GetComponent<MenuPanel>().Activate();
         }
 
-        // The delta is read once, so every wait below advances by this same per-frame amount.
-        var deltaTime = Time.unscaledDeltaTime;
-
         var timer = 0f;
 
         // The opening pause only happens when at least one star was earned.
@@ -208,7 +205,7 @@ public class ChallengeOverUi : MonoBehaviour
         {
             while (timer <= 0.5f)
             {
-                timer += deltaTime;
+                timer += Time.unscaledDeltaTime;
                 yield return null;
             }
         }
@@ -232,7 +229,7 @@ public class ChallengeOverUi : MonoBehaviour
         timer = 0f;
         while (timer <= 0.2f)
         {
-            timer += deltaTime;
+            timer += Time.unscaledDeltaTime;
             yield return null;
         }
 
@@ -247,7 +244,7 @@ public class ChallengeOverUi : MonoBehaviour
             timer = 0f;
             while (timer <= 0.2f)
             {
-                timer += deltaTime;
+                timer += Time.unscaledDeltaTime;
                 yield return null;
             }
 
@@ -262,7 +259,7 @@ public class ChallengeOverUi : MonoBehaviour
 
             while (timer <= 0.33f)
             {
-                timer += deltaTime;
+                timer += Time.unscaledDeltaTime;
                 yield return null;
             }
         }
@@ -278,7 +275,7 @@ public class ChallengeOverUi : MonoBehaviour
             timer = 0f;
             while (timer <= 0.2f)
             {
-                timer += deltaTime;
+                timer += Time.unscaledDeltaTime;
                 yield return null;
             }
 
@@ -291,7 +288,7 @@ public class ChallengeOverUi : MonoBehaviour
             timer = 0f;
             while (timer <= 0.2f)
             {
-                timer += deltaTime;
+                timer += Time.unscaledDeltaTime;
                 yield return null;
             }
 
@@ -301,7 +298,7 @@ public class ChallengeOverUi : MonoBehaviour
             timer = 0f;
             while (timer <= 0.2f)
             {
-                timer += deltaTime;
+                timer += Time.unscaledDeltaTime;
                 yield return null;
             }
             
@@ -311,7 +308,7 @@ public class ChallengeOverUi : MonoBehaviour
             
             if (!ghostShareShown
                 && !_beatenpopupShow && !GameModeController.Instance.DevModeEnabled &&
-                RemoteSettingLoader.GhostShareEnabled &&
+                RemoteSettingLoader.GhostShareEnabled && SceneLoader.Instance.Current != null &&
                 //this bonus level cant be shared
                 !SceneLoader.Instance.Current.SceneName.Equals("Track8"))
             {
@@ -322,7 +319,7 @@ public class ChallengeOverUi : MonoBehaviour
                     MenuPopUpContainer.Instance.OpenGhostShare();
                 }
             }
-            else if(ghostShareShown && !_devGhostPopUpDone && !_beatenpopupShow && !GameModeController.Instance.DevModeEnabled && !SceneLoader.Instance.Current.SceneName.Equals("Track8"))
+            else if(ghostShareShown && !_devGhostPopUpDone && !_beatenpopupShow && !GameModeController.Instance.DevModeEnabled && SceneLoader.Instance.Current != null && !SceneLoader.Instance.Current.SceneName.Equals("Track8"))
             {
                 // Runs once per instance. It offers the dev ghost for an unbeaten scene, passing
                 // the scene's index within its group.

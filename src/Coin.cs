@@ -56,7 +56,7 @@ public class Coin : ResetObject
                 objectScale.z -= Time.deltaTime;
                 if (objectScale.x < .01f || objectScale.y < .01f || objectScale.z < .01f)
                 {
-                    scaleHiding = false;
+                    gameObject.SetActive(false);
                 }
                 else
                 {
@@ -146,12 +146,9 @@ public class Coin : ResetObject
     IEnumerator ResetPosition()
     {
         float timer = 0;
-        // Elapsed time uses the first frame's delta repeated each frame, not the real time per
-        // frame.
-        float delta = Time.deltaTime;
         while (timer <= 0.1f)
         {
-            timer += delta;
+            timer += Time.deltaTime;
             yield return null;
         }
 

@@ -129,7 +129,8 @@ public class CustomInputController : MonoBehaviour
         // Moves the selection forward off an entry that is hidden or not interactable before it is
         // highlighted.
         SelectItem(0);
-        SetHighlighted(currentButtons.InObjects[selected].GetComponent<Button>());
+        if (currentButtons.InObjects[selected].GetComponent<Button>())
+            SetHighlighted(currentButtons.InObjects[selected].GetComponent<Button>());
     }
 
     /// <summary>
@@ -228,7 +229,7 @@ public class CustomInputController : MonoBehaviour
             tmp++;
         }
 
-        if(tmp > 10)
+        if(!foundOne)
             return;
 
         if(currentButtons.InObjects[selected] == null)
@@ -335,7 +336,7 @@ public class CustomInputController : MonoBehaviour
                 b = Input.GetKeyDown(KeyCode.Joystick1Button1);
             }
 
-            if(currentButtons != null && (selected > -1) && submitButton)
+            if(currentButtons != null && (selected > -1) && submitButton && currentButtons.InObjects[selected].GetComponent<Button>() != null)
             {
                 currentButtons.InObjects[selected].GetComponent<Button>().OnSubmit(new BaseEventData(eventSystem));
             }
@@ -450,13 +451,13 @@ public class CustomInputController : MonoBehaviour
             MoveUsed = false;
         }
 
-        // MoveUsed is set before the buttons are read. It is cleared below only once every
+        // MoveUsed is set when a button is pressed. It is cleared below only once every
         // direction is released and the axis reads 0, so each press steps once.
         if(!MoveUsed)
         {
             if(!xScrollMenu)
             {
-                MoveUsed = true;
+                MoveUsed = Input.GetButtonDown("Up") || Input.GetButtonDown("Down");
 
                 if(Input.GetButtonDown("Up"))
                     SelectItem(1);
@@ -465,7 +466,7 @@ public class CustomInputController : MonoBehaviour
             }
             else
             {
-                MoveUsed = true;
+                MoveUsed = Input.GetButtonDown("Left") || Input.GetButtonDown("Right");
 
                 if(Input.GetButtonDown("Left"))
                     SelectItem(1);

@@ -76,6 +76,7 @@ public class DeeplinkController : MonoBehaviour
 
 	private void OnDestroy() {
         AppController.OnOpenURL -= OnOpenUrl;
+        AppController.OnContinueUserActivity -= OnContinueUserActivity;
 	}
 
     /// <summary>

@@ -30,7 +30,7 @@ public class DrawGizmo : MonoBehaviour
             if(!col.enabled)
                 return;
             
-            Gizmos.matrix = Matrix4x4.TRS(transform.position, transform.rotation, transform.localScale);
+            Gizmos.matrix = Matrix4x4.TRS(transform.position, transform.rotation, transform.lossyScale);
             Gizmos.DrawMesh(col.sharedMesh);
         }
         else if(this.GetComponent<CapsuleCollider>() != null)
@@ -43,10 +43,10 @@ public class DrawGizmo : MonoBehaviour
             // Unit scale here, so height, radius and center are scaled by hand below.
             Gizmos.matrix = Matrix4x4.TRS(transform.position, transform.rotation, Vector3.one);
             
-            // Direction 0, 1 and 2 are the X, Y and Z axes. Radius takes the larger of the X and Z
-            // scales whatever the direction.
+            // Direction 0, 1 and 2 are the X, Y and Z axes. Radius takes the larger of the two scales
+            // across the direction.
             float height = (col.direction == 1? transform.lossyScale.y : (col.direction == 0? transform.lossyScale.x : transform.lossyScale.z)) * col.height;
-            float radius = ((transform.lossyScale.x > transform.lossyScale.z? transform.lossyScale.x : transform.lossyScale.z)) * col.radius;
+            float radius = (col.direction == 0? Mathf.Max(transform.lossyScale.y, transform.lossyScale.z) : Mathf.Max(transform.lossyScale.x, col.direction == 1? transform.lossyScale.z : transform.lossyScale.y)) * col.radius;
 
             // Approximates the capsule with spheres spaced one radius apart. With height 4 and
             // radius 1, ceil gives 4, so spheres are drawn at offsets +1, 0 and -1 from center. At

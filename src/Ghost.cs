@@ -142,7 +142,7 @@ public class Ghost : MonoBehaviour {
                             SceneLoader.Instance.SaveCurrentStorage();
                             // While a downloaded challenge ghost is loaded, it keeps playing
                             // instead of the run just recorded.
-                            if (GhostNetwork.Instance.GhostTime <= 0f)
+                            if (GhostNetwork.Instance == null || GhostNetwork.Instance.GhostTime <= 0f)
                             {
                                 GhostObj.GetComponentInChildren<GhostModelModifier>().UpdateGhost(SceneLoader.Instance.Current.Storage.GhostCarId);
                                 ghostDataPlaying = ghostDataRecording.ToDictionary(entry => entry.Key, entry => entry.Value);
@@ -166,8 +166,8 @@ public class Ghost : MonoBehaviour {
                 startAhead = Mathf.MoveTowards(startAhead, 0.3f, delta*2f);
             }
             // Picks the first key, in the dictionary's enumeration order, at or after lap time
-            // plus the lead.
-            float nextKey = ghostDataPlaying.Keys.FirstOrDefault(x => x >= TrackController.Instance.LapTime+startAhead);
+            // plus the lead; past the last key the current one stays.
+            float nextKey = ghostDataPlaying.Keys.Where(x => x >= TrackController.Instance.LapTime+startAhead).DefaultIfEmpty(lastKey).First();
 			if (nextKey != lastKey) {
                 lastKey = nextKey;
                 // How far in the future the chosen sample lies. It is added to the easing, so a

@@ -24,6 +24,8 @@ public class GhostLoadingPopUp : MonoBehaviour
         _fakeLoading = 0f;
         _textChanged = false;
         _levelId = -1;
+        _closing = false;
+        CloseButtonGameObject.SetActive(true);
     }
 
     public void CloseButton()

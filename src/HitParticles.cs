@@ -35,8 +35,8 @@ public class HitParticles : MonoBehaviour {
         trans.parent = TrackController.Instance.Root;
         trans.position = point;
         
-        // LookAt takes a world point, so direction is treated as a position.
-        trans.LookAt(direction);
+        // LookAt takes a world point, so the burst faces along direction from the hit point.
+        trans.LookAt(point + direction);
         ps.gameObject.SetActive (true);
 
         var em = ps.emission;

@@ -60,12 +60,9 @@ public class MenuAchievementScrollList : MonoBehaviour {
 	}
 
 	private System.Collections.IEnumerator MoveScroller() {
-		// Uses the first frame's delta for every step, so the 0.15 second wait is counted in
-		// frames of that length.
-		float delta = Time.deltaTime;
 		float timer = 0f;
 		while (timer <= 0.15f) {
-			timer += delta;
+			timer += Time.deltaTime;
 			yield return null;
 		}
 		// Scrolls the content so the first item lines up after the layout has had frames to

@@ -42,6 +42,10 @@ public class MenuLocalization : MonoBehaviour {
         LanguageManager.Instance.OnChangeLanguage += OnLanguageChanged;
     }
 	
+	void OnDestroy () {
+        LanguageManager.Instance.OnChangeLanguage -= OnLanguageChanged;
+	}
+
 	void OnLanguageChanged(LanguageManager languagemanager)
 	{
         UpdateTexts();

@@ -296,14 +296,10 @@ public class MenuPopUpContainer : MonoBehaviour
         PopUpCamera.enabled = true;
         AudioController.Instance.Play(AudioTag.AudioTagEffect.Star1);
         InfoPopUp.transform.parent.gameObject.SetActive(true);
-        // The frame delta is sampled once here and reused every iteration, so the waits count
-        // frames times the first frame's delta rather than real elapsed time; at 60 fps about 121
-        // frames pass before closing.
-        var deltaTime = Time.deltaTime;
         var timer = 0f;
         while (timer <= 2f)
         {
-            timer += deltaTime;
+            timer += Time.deltaTime;
             yield return null;
         }
 
@@ -316,15 +312,15 @@ public class MenuPopUpContainer : MonoBehaviour
         timer = 0f;
         while (timer <= 0.3f)
         {
-            timer += deltaTime;
+            timer += Time.deltaTime;
             yield return null;
         }
 
         _showing = false;
         InfoPopUp.transform.parent.gameObject.SetActive(false);
-        // Keeps the camera on only when the no-ads pop-up is still showing; Update turns it off
-        // later once every listed pop-up is inactive and no info message is showing.
-        PopUpCamera.enabled = NoAdsPopup.gameObject.activeSelf;
+        // Keeps the camera on only while a pop-up is still showing; Update turns it off later once
+        // every listed pop-up is inactive and no info message is showing.
+        PopUpCamera.enabled = GetComponentInChildren<Popup>() != null;
     }
 
     public void OpenCredits()

@@ -76,20 +76,18 @@ public class MenuTrackItem : MonoBehaviour
 
     IEnumerator DisableEffects(float waitTime)
     {
-        // Delta is sampled once, so waits are in frames times that first delta; with a 1 s clip
-        // the lock hides after about 0.36 s and the effect about 0.73 s later.
-        var delta = Time.deltaTime;
+        // With a 1 s clip the lock hides after about 0.33 s and the effect about 0.66 s later.
         var timer = 0f;
         while (timer <= waitTime * 0.33f)
         {
-            timer += delta;
+            timer += Time.deltaTime;
             yield return null;
         }
         LockObject.SetActive(false);
         timer = 0f;
         while (timer <= waitTime * 0.66f)
         {
-            timer += delta;
+            timer += Time.deltaTime;
             yield return null;
         }
 

@@ -306,6 +306,7 @@ public class MenuTrackScrollList : MonoBehaviour {
             return;
         }
 
+        NextCarInCounterText.transform.parent.gameObject.SetActive(false);
         for (int i = 0; i < CarModifier.Instance.Cars.Count; i++) {
             var car = CarModifier.Instance.Cars[i];
             // Shows the first locked car whose star requirement is fewer than three stars away,
@@ -376,14 +377,12 @@ public class MenuTrackScrollList : MonoBehaviour {
     }
 
     /// <summary>
-    /// Waits about 0.15 s so the layout has settled before item positions are read. The first
-    /// frame's delta is reused for every step, so the real wait depends on that frame.
+    /// Waits about 0.15 s so the layout has settled before item positions are read.
     /// </summary>
     private IEnumerator MoveScroller() {
-        float delta = Time.deltaTime;
         float timer = 0f;
         while (timer <= 0.15f) {
-            timer += delta;
+            timer += Time.deltaTime;
             yield return null;
         }
         if (_items != null && _items.Length > _lastLevel) {

@@ -10,13 +10,12 @@ public class NewStarEffect : MonoBehaviour {
 	}
 
     /// <summary>
-    /// The 0.7 s delay is counted with the first frame's delta reused on every step.
+    /// The 0.7 s delay is counted in scaled time.
     /// </summary>
     private IEnumerator ShowEffect() {
-        float delta = Time.deltaTime;
         float timer = 0f;
         while (timer <= 0.7f) {
-            timer += delta;
+            timer += Time.deltaTime;
             yield return null;
         }
         LevelUnlockEffect.gameObject.SetActive(true);
@@ -29,10 +28,9 @@ public class NewStarEffect : MonoBehaviour {
     }
 
     private IEnumerator DisableEffects(float waitTime) {
-        float delta = Time.unscaledDeltaTime;
         float timer = 0f;
         while (timer <= waitTime) {
-            timer += delta;
+            timer += Time.unscaledDeltaTime;
             yield return null;
         }
 

@@ -91,9 +91,8 @@ public class RemoteSettingLoader : MonoBehaviour
         float[] array = new float[3];
         for (int i = 0; i < array.Length; i++)
         {
-            // Parsed with the current culture, so a decimal separator other than the device's
-            // throws.
-            array[i] = System.Convert.ToSingle(split[i]);
+            // Parsed with the invariant culture, so "9.5" reads the same on every device.
+            array[i] = System.Convert.ToSingle(split[i], System.Globalization.CultureInfo.InvariantCulture);
         }
         sd.Target1 = array[0] > 0 ? array[0] : sd.Target1;
         sd.Target2 = array[1] > 0 ? array[1] : sd.Target2;

@@ -42,12 +42,10 @@ public class ResetDynamicObstacles : ResetObject {
     IEnumerator ResetPosition()
     {
         float timer = 0;
-        // Unscaled time keeps the wait going while timeScale is changed, as during rewind; the
-        // first frame's delta is reused.
-        float delta = Time.unscaledDeltaTime;
+        // Unscaled time keeps the wait going while timeScale is changed, as during rewind.
         while (timer <= 1)
         {
-            timer += delta;
+            timer += Time.unscaledDeltaTime;
             yield return null;
         }
 

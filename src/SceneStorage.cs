@@ -29,9 +29,8 @@ public class SceneStorage
 
     public string ToCloudString()
     {
-        // BestTime50 uses the current culture, so the string reads back correctly only under the
-        // same decimal separator.
-        return string.Format("{0};{1};{2};{3}", BestTime50.ToString(CultureInfo.CurrentCulture), (NoHit ? 1 : 0), Resets, (DevBeaten ? 1 : 0));
+        // BestTime50 uses the invariant culture, so the string reads back the same on every device.
+        return string.Format("{0};{1};{2};{3}", BestTime50.ToString(CultureInfo.InvariantCulture), (NoHit ? 1 : 0), Resets, (DevBeaten ? 1 : 0));
     }
     /// <summary>
     /// Accepts three or four fields; the fourth (DevBeaten) is optional for older strings.
@@ -41,8 +40,10 @@ public class SceneStorage
         var split = System.Convert.ToString(json).Split(';');
         if (split.Length != 3 && split.Length != 4) return;
         var timeText = split[0];
-        // A stored time of zero or less means "no time yet", so the incoming time is taken as is.
-        BestTime50 = BestTime50 <= 0 ? System.Convert.ToSingle(timeText) : Mathf.Min(BestTime50, System.Convert.ToSingle((timeText)));
+        var time = System.Convert.ToSingle(timeText, CultureInfo.InvariantCulture);
+        // A time of zero or less means "no time yet": a stored one takes the incoming time as is,
+        // an incoming one keeps the stored time.
+        BestTime50 = BestTime50 <= 0 ? time : Mathf.Min(BestTime50, time > 0 ? time : BestTime50);
         NoHit = split[1].Equals("1");
         Resets = Mathf.Max(Resets, System.Convert.ToInt32(split[2]));
         if (split.Length == 4)
@@ -57,8 +58,9 @@ public class SceneStorage
         }
         else
         {
-            // A missing key yields 0 here, which Min turns into the new best time.
-            BestTime50 = Mathf.Min(BestTime50,json.ContainsKey("BestTime50") ? System.Convert.ToSingle(json["BestTime50"]) : 0f);
+            // A missing key or a time of zero or less keeps the stored best time.
+            var time = json.ContainsKey("BestTime50") ? System.Convert.ToSingle(json["BestTime50"]) : 0f;
+            BestTime50 = Mathf.Min(BestTime50, time > 0 ? time : BestTime50);
         }
         Resets = Mathf.Max(Resets, json.ContainsKey("Resets") ?  System.Convert.ToInt32(json["Resets"]) : 0);
         NoHit = json.ContainsKey("NoHit") && (bool)json["NoHit"];

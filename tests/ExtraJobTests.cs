@@ -69,6 +69,7 @@ namespace Tests
                 var s = new Session(o => o.GhostServer = server.BaseUrl);
                 var error = s.Do("wait 2.5", "open " + ShareLink + "nosuch", "wait 0.5", "screen");
                 Assert.Contains("GhostErrorPopup/ErrorText: This ghost cannot be opened", error);
+                Assert.DoesNotContain("(popup GhostLoadingPopup)", s.Do("click GhostErrorPopup/Close", "open " + ShareLink + "nosuch", "wait 0.5", "screen"));
                 s.Do("click GhostErrorPopup/Close", "open " + ShareLink + id, "wait 3.5", "click Pause", "click Restart");
                 Assert.Equal("Track1", SceneLoader.Instance.Current.SceneName);
                 s.Do(Drive);
@@ -110,6 +111,7 @@ namespace Tests
                 var race = s.Do("wait 12", "screen");
                 Assert.Equal("Track1", SceneLoader.Instance.Current.SceneName);
                 Assert.Contains("challenger Rally Red", race);
+                Assert.Contains("Close active=True", s.Do("open " + ShareLink + "nosuch", "wait 0.5", "inspect GhostLoadingPopup/Close"));
             }
             finally
             {
@@ -131,6 +133,9 @@ namespace Tests
             s.Do("wait 2.5", "press Submit", "wait 0.5", "press Submit", "wait 0.5");
             Assert.Contains("= LevelSelectLeaderboard", s.Do("press Down", "wait 0.2", Row));
             Assert.Contains("= LevelSelection", s.Do("press Up", "wait 0.2", Row));
+            s.Do("axis Horizontal -0.5", "wait 0.1", "axis Horizontal -1", "wait 0.1");
+            Assert.Equal(1, CustomInputController.Instance.GetSelected());
+            s.Do("axis Horizontal 0", "wait 0.1", "axis Horizontal 1", "wait 0.1", "axis Horizontal 0");
             Assert.Contains("LoadingCover/Locale.Loading", s.Do("press Submit", "wait 0.5", "screen"));
 
             var tv = new Session(o => o.Platform = RuntimePlatform.tvOS);

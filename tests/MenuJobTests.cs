@@ -147,8 +147,7 @@ namespace Tests
         [Fact]
         public void RemoteSettingsReplaceTrackTargets()
         {
-            var s = new Session();
-            var pause = s.Do("wait 2.5", "click Play", "click Chapter1", "wait 0.5", "click Dusty Start", "wait 4", "click Pause", "screen");
+            var pause = Session.InCulture("de-DE", () => new Session().Do("wait 2.5", "click Play", "click Chapter1", "wait 0.5", "click Dusty Start", "wait 4", "click Pause", "screen"));
             Assert.Contains("PausePopUp/Target1: 00:09.50", pause);
             Assert.Equal(11f, SceneLoader.Instance.GetScene("Track9").Target1);
         }

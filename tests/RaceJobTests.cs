@@ -74,6 +74,9 @@ namespace Tests
             Assert.Contains("[TrackButton] 3. Red Rock 00:08.00 * * (locked)", list);
             Assert.Contains("StarGate/MissingStars: 03/14", list);
             Assert.Contains("Info/InfoText: Get one star on the previous track", s.Do("click Pine Loop", "screen"));
+            s.Do("click Cars", "wait 3");
+            Assert.True(MenuPopUpContainer.Instance.PopUpCamera.enabled);
+            s.Do("click Close");
             Assert.Contains("Info/InfoText: You need more stars", s.Do("wait 3", "click Red Rock", "screen"));
             Assert.Contains("(popup DevModePopup)", s.Do("click Dusty Start", "screen"));
             Assert.Contains("GhostTime/Hundredths: 05", s.Do("click RaceDevGhost", "wait 4", "screen"));

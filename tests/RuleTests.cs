@@ -64,7 +64,7 @@ namespace Tests
             var st = Storage("Track1");
             void Merge(float time, int resets)
             {
-                if (cloud) st.FromCloudString(time.ToString(CultureInfo.CurrentCulture) + ";0;" + resets);
+                if (cloud) st.FromCloudString(time.ToString(CultureInfo.InvariantCulture) + ";0;" + resets);
                 else st.FromJson(Json.Deserialize("{\"BestTime50\":" + time.ToString(CultureInfo.InvariantCulture) + ",\"Resets\":" + resets + "}") as Dictionary<string, object>);
             }
             Merge(8f, 5);
@@ -73,6 +73,8 @@ namespace Tests
             Assert.Equal((8f, 5), (st.BestTime50, st.Resets));
             Merge(7.25f, 6);
             Assert.Equal((7.25f, 6), (st.BestTime50, st.Resets));
+            Merge(0f, 7);
+            Assert.Equal((7.25f, 7), (st.BestTime50, st.Resets));
         }
 
         [Fact]
@@ -81,7 +83,7 @@ namespace Tests
             new Session().Do("wait 0.5");
             SceneLoader.Instance.SaveSceneStorage("Track1", new SceneStorage { BestTime50 = 6.25f, NoHit = true, Resets = 4, DevBeaten = true });
             Times("Track2=7.5");
-            var cloud = SceneLoader.Instance.ToJson();
+            var cloud = Session.InCulture("de-DE", SceneLoader.Instance.ToJson);
             new Session().Do("wait 0.5");
             SceneLoader.Instance.FromJson(cloud);
             var st = Storage("Track1");

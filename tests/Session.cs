@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using Example;
 using Xunit;
@@ -28,6 +29,17 @@ namespace Tests
             foreach (var line in lines)
                 Host.Execute(line, output);
             return output.ToString();
+        }
+
+        /// <summary>
+        /// Runs f as on a device whose locale is culture.
+        /// </summary>
+        public static T InCulture<T>(string culture, Func<T> f)
+        {
+            var was = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo(culture);
+            try { return f(); }
+            finally { CultureInfo.CurrentCulture = was; }
         }
 
         /// <summary>
