@@ -60,35 +60,35 @@ public class ChallengeOverUi : MonoBehaviour
         BestTime.text = string.Format("{0}", bestTime > 0 ? Utils.FormatTime(bestTime) : "-");
 
         var oldBestTime = bestTime;
-        var newBestTime = 0;
+        var starCount = 0;
 
         RacenameText.text = hasCurrent ? (SceneLoader.Instance.Current.VisibleName) : string.Empty;
         var lap1Time = TrackController.Instance.LapTime;
         // With no current scene the targets fall back to 10, 9 and 8 seconds.
-        bestTime = hasCurrent ? SceneLoader.Instance.Current.Target1 : 10.00f;
-        if (lap1Time <= bestTime)
+        var targetTime = hasCurrent ? SceneLoader.Instance.Current.Target1 : 10.00f;
+        if (lap1Time <= targetTime)
         {
-            newBestTime++;
+            starCount++;
         }
-        Target1.text = string.Format("{0}", bestTime > 0 ? Utils.FormatTime(bestTime) : "-");
+        Target1.text = string.Format("{0}", targetTime > 0 ? Utils.FormatTime(targetTime) : "-");
 
-        bestTime = hasCurrent ? SceneLoader.Instance.Current.Target2 : 9.0f;
-        if (lap1Time <= bestTime)
+        targetTime = hasCurrent ? SceneLoader.Instance.Current.Target2 : 9.0f;
+        if (lap1Time <= targetTime)
         {
-            newBestTime++;
+            starCount++;
         }
-        Target2.text = string.Format("{0}", bestTime > 0 ? Utils.FormatTime(bestTime) : "-");
+        Target2.text = string.Format("{0}", targetTime > 0 ? Utils.FormatTime(targetTime) : "-");
 
-        bestTime = hasCurrent ? SceneLoader.Instance.Current.Target3 : 8.0f;
-        if (lap1Time <= bestTime)
+        targetTime = hasCurrent ? SceneLoader.Instance.Current.Target3 : 8.0f;
+        if (lap1Time <= targetTime)
         {
-            newBestTime++;
+            starCount++;
         }
-        Target3.text = string.Format("{0}", bestTime > 0 ? Utils.FormatTime(bestTime) : "-");
+        Target3.text = string.Format("{0}", targetTime > 0 ? Utils.FormatTime(targetTime) : "-");
 
         // One star per target met, so lap 8.5 against the fallbacks gives 2 stars (meets 10 and 9,
         // misses 8).
-        _gotStarsCount = newBestTime;
+        _gotStarsCount = starCount;
 
         // Zero stars shows the failed buttons. WaitAndEnable shows the normal Buttons only when
         // these are inactive, so exactly one set ends up active.
@@ -100,14 +100,13 @@ public class ChallengeOverUi : MonoBehaviour
         }
 
 
-        bestTime = lap1Time;
-        Lap1TimeText.text = Utils.FormatTime(bestTime);
+        Lap1TimeText.text = Utils.FormatTime(lap1Time);
 
         // The lap time panel stays hidden until the coroutine reveals it after the first pause.
         Lap1TimeText.transform.parent.gameObject.SetActive(false);
 
         // A record is flagged only when the lap time equals the best time read from storage above.
-        _newRecord = bestTime == oldBestTime;
+        _newRecord = lap1Time == oldBestTime;
 
         // True when the lap beat a loaded ghost time. Once _challengePopUpOnce is set, it stays
         // false for later calls on this instance.
