@@ -23,7 +23,7 @@ public class CarModifierUi : MonoBehaviour
         // Three inputs per car, plus unlock-all and close. For example, 5 cars give 17 slots.
         _panel.Inputs.InObjects = new GameObject[CarModifier.Instance.Cars.Count * 3 + 2];
 
-        var starbaCount = SceneLoader.Instance.CalculateStarCount();
+        var starCount = SceneLoader.Instance.CalculateStarCount();
         var stickerCount = SceneLoader.Instance.CalculateGroupDevStars(0) + SceneLoader.Instance.CalculateGroupDevStars(1);
 
         int lastIndex = 0;
@@ -34,7 +34,7 @@ public class CarModifierUi : MonoBehaviour
             var ci = go.GetComponent<CarItem>();
             SetMainPart(ci, i);
             ci.CarId = i;
-            SetContent(ci, c, i, starbaCount, stickerCount);
+            SetContent(ci, c, i, starCount, stickerCount);
             _panel.Inputs.InObjects[lastIndex] = ci.SelectButton;
             _panel.Inputs.InObjects[lastIndex + 1] = ci.TestDriveObject;
             _panel.Inputs.InObjects[lastIndex + 2] = ci.BuyButton;
@@ -58,7 +58,7 @@ public class CarModifierUi : MonoBehaviour
         OnEnable();
     }
 
-    private static void SetContent(CarItem ci, Car car, int i, int starbaCount, int stickerCount)
+    private static void SetContent(CarItem ci, Car car, int i, int starCount, int stickerCount)
     {
         if (car.IsLocked)
         {
@@ -73,12 +73,12 @@ public class CarModifierUi : MonoBehaviour
             ci.TestDriveRunningObject.SetActive(car.AdUnlockTimer > 0f);
             // A badge shows only while its requirement is unmet, with the text "have/need", such
             // as "12/30".
-            ci.StarLockItem.SetActive(car.StarLockValue > starbaCount);
+            ci.StarLockItem.SetActive(car.StarLockValue > starCount);
             ci.StickerLockItem.SetActive(car.StickerLockValue > stickerCount);
             
             if (ci.StarLockItem.activeSelf)
             {
-                ci.StarLockItem.GetComponentInChildren<Text>().text = string.Format("{0}/{1}", starbaCount, car.StarLockValue);
+                ci.StarLockItem.GetComponentInChildren<Text>().text = string.Format("{0}/{1}", starCount, car.StarLockValue);
             }
             
             if (ci.StickerLockItem.activeSelf)
@@ -94,7 +94,7 @@ public class CarModifierUi : MonoBehaviour
             ci.LockedObject.SetActive(false);
             // An owned car still hides Select while its star requirement is above the current star
             // count.
-            ci.SelectButton.SetActive(car.StarLockValue <= starbaCount);
+            ci.SelectButton.SetActive(car.StarLockValue <= starCount);
             ci.StarLockItem.SetActive(false);
             ci.StickerLockItem.SetActive(false);
         }
@@ -111,7 +111,7 @@ public class CarModifierUi : MonoBehaviour
         _testDriveTimer = 1f;
         bool unlockButtonActive = false;
         
-        var starbaCount = SceneLoader.Instance.CalculateStarCount();
+        var starCount = SceneLoader.Instance.CalculateStarCount();
         var stickerCount = SceneLoader.Instance.CalculateGroupDevStars(0) + SceneLoader.Instance.CalculateGroupDevStars(1);
 
         for (int i = 0; i < CarModifier.Instance.Cars.Count; i++)
@@ -123,14 +123,14 @@ public class CarModifierUi : MonoBehaviour
             {
                 // A requirement of 0 means none of that kind. Meeting either requirement unlocks
                 // the car, and each unlock saves every car and triggers a cloud save.
-                if ((c.StarLockValue > 0 && c.StarLockValue <= starbaCount) ||
+                if ((c.StarLockValue > 0 && c.StarLockValue <= starCount) ||
                     (c.StickerLockValue > 0 && c.StickerLockValue <= stickerCount))
                 {
                     CarModifier.Instance.UnlockCar(i);
                 }
             }
             // Runs after a possible unlock so the row shows the car as owned.
-            SetContent(ci, c, i, starbaCount, stickerCount);
+            SetContent(ci, c, i, starCount, stickerCount);
 
             // Unlock-all is offered while any car is still locked.
             if (!unlockButtonActive && c.IsLocked)
@@ -254,10 +254,10 @@ public class CarModifierUi : MonoBehaviour
     /// <summary>
     /// Shows only the model child whose index matches the row.
     /// </summary>
-    private static void SetMainPart(CarItem car, int index)
+    private static void SetMainPart(CarItem item, int index)
     {
         int i = 0;
-        foreach (Transform child in car.RootTransform)
+        foreach (Transform child in item.RootTransform)
         {
             child.gameObject.SetActive(i == index);
             i++;
