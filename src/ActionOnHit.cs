@@ -46,7 +46,7 @@ public class ActionOnHit : ResetObject
         if (timeFromHit > timeToReaction)
         {
             // Hide effects run once after timeToReaction.
-            if (!destroyEffects) Effects();
+            if (!destroyEffects) HideEffects();
             destroyEffects = true;
         }
 
@@ -118,7 +118,7 @@ public class ActionOnHit : ResetObject
         }
     }
 
-    private void Effects()
+    private void HideEffects()
     {
         for (int i = 0; i < enableTheseOnHide.Length; i++)
         {

@@ -41,7 +41,7 @@ public class Coin : ResetObject
         if (timeFromHit > timeToReaction)
         {
             // The flag makes the hide effects fire once, not every frame after timeToReaction.
-            if (!destroyEffects) Effects();
+            if (!destroyEffects) HideEffects();
             destroyEffects = true;
         }
 
@@ -67,7 +67,7 @@ public class Coin : ResetObject
         }
     }
 
-    private void OnTriggerEnter(Collider collision)
+    private void OnTriggerEnter(Collider other)
     {
         // Ignores a second hit, contact during rewind, and contact after the race ends, so a coin
         // counts once.
@@ -76,7 +76,7 @@ public class Coin : ResetObject
             return;
         }
 
-        if (collision.gameObject.CompareTag("Car"))
+        if (other.gameObject.CompareTag("Car"))
         {
             hit = true;
             AudioController.Instance.Play(AudioTag.AudioTagEffect.Coin, -1);
@@ -94,7 +94,7 @@ public class Coin : ResetObject
         }
     }
 
-    private void Effects()
+    private void HideEffects()
     {
         for (int i = 0; i < enableTheseOnHide.Length; i++)
         {
