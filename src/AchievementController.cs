@@ -48,12 +48,12 @@ public class AchievementController : MonoBehaviour
             _analyzers[i].Invoke();
     }
 
-    public void AchievementsRetrieved(GooglePlayResult achievements)
+    public void AchievementsRetrieved(GooglePlayResult result)
     {
         // Unsubscribes so the handler runs once per load request.
         GooglePlayManager.ActionAchievementsLoaded -= Instance.AchievementsRetrieved;
 
-        if (achievements.IsSucceeded)
+        if (result.IsSucceeded)
         {
             foreach (GPAchievement achievement in Singleton<GooglePlayManager>.Instance.Achievements)
             {
@@ -106,9 +106,9 @@ public class AchievementController : MonoBehaviour
         return Achievements.Find(x => x.Id == id || x.Id == string.Format("grp.{0}", id));
     }
 
-    private LocalAchievement GetAchievementByDescription(string id)
+    private LocalAchievement GetAchievementByDescription(string description)
     {
-        return Achievements.Find(x => x.Description == id);
+        return Achievements.Find(x => x.Description == description);
     }
 
     public LocalAchievement GetAchievement(int id)
