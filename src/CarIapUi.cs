@@ -34,12 +34,12 @@ public class CarIapUi : MonoBehaviour
     {
         CustomAnalytics.Instance.CustomEvent("IAP_Car_From_PopUp", null);
         CarModifier.Instance.ChangeCar(_currentCarId);
-        var cmui = FindObjectOfType<CarModifierUi>();
+        var carModifierUi = FindObjectOfType<CarModifierUi>();
         // The list's selection is refreshed only while the car popup is showing. Otherwise
         // ChangeCar alone switches the car.
-        if (cmui != null && MenuPopUpContainer.Instance.CarPopup.gameObject.activeSelf)
+        if (carModifierUi != null && MenuPopUpContainer.Instance.CarPopup.gameObject.activeSelf)
         {
-            cmui.SetSelected(_currentCarId);
+            carModifierUi.SetSelected(_currentCarId);
         }
         AudioController.Instance.Play(AudioTag.AudioTagEffect.LevelUnlock);
         GetComponent<Popup>().Close();

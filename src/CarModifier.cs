@@ -185,17 +185,17 @@ public class CarModifier : MonoBehaviour
     {
         for (int i = 0; i < Cars.Count; i++)
         {
-            string carId = string.Format("{0}{1}", CharacterSavePrefix, i);
-            if (GameDataController.Exists(carId))
+            string key = string.Format("{0}{1}", CharacterSavePrefix, i);
+            if (GameDataController.Exists(key))
             {
                 // Only cars with a saved entry override the lock state set in the inspector.
-                Cars[i].IsLocked = GameDataController.Load<bool>(carId);
+                Cars[i].IsLocked = GameDataController.Load<bool>(key);
             }
 
-            carId = string.Format("{0}{1}", TestSavePrefix, i);
-            if (GameDataController.Exists(carId))
+            key = string.Format("{0}{1}", TestSavePrefix, i);
+            if (GameDataController.Exists(key))
             {
-                Cars[i].Drived = GameDataController.Load<bool>(carId);
+                Cars[i].Drived = GameDataController.Load<bool>(key);
             }
         }
     }

@@ -31,12 +31,12 @@ public class CarTrialUi : MonoBehaviour
         // A watched ad resets AdResets to 0.
         SaveGame.Instance.AdResets = 0;
         CarModifier.Instance.TrialCar(_currentCarId);
-        var cmui = FindObjectOfType<CarModifierUi>();
+        var carModifierUi = FindObjectOfType<CarModifierUi>();
         // In the car list, SetSelected keeps the rows in step. During a race only the car changes.
         // If neither applies, the trial starts without switching car.
-        if (cmui != null && MenuPopUpContainer.Instance.CarPopup.gameObject.activeSelf)
+        if (carModifierUi != null && MenuPopUpContainer.Instance.CarPopup.gameObject.activeSelf)
         {
-            cmui.SetSelected(_currentCarId);
+            carModifierUi.SetSelected(_currentCarId);
             CustomAnalytics.Instance.CustomEvent("AD_Trial_ForCar_Menu", null);
         }
         else if (UIController.Instance != null)
