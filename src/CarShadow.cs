@@ -8,7 +8,7 @@ public class CarShadow : MonoBehaviour
 
 	private Vector3 localPos;
 
-	private float fadeToNothing = 0.2f;
+	private float shadowAlpha = 0.2f;
 
 	void Start()
 	{
@@ -25,19 +25,19 @@ public class CarShadow : MonoBehaviour
 			localPos.y = -0.1f + (0.131f - dist);
 			shadowObject.transform.localPosition = localPos;
 			// Fades in by deltaTime per frame only up to alpha 0.1.
-			if (fadeToNothing < 0.1f)
+			if (shadowAlpha < 0.1f)
 			{
-				fadeToNothing += Time.deltaTime;
-				shadowColor.a = fadeToNothing;
+				shadowAlpha += Time.deltaTime;
+				shadowColor.a = shadowAlpha;
 				CarshadowMaterial.SetColor("_TintColor", shadowColor);
 			}
 		}
-		else if(fadeToNothing > 0)
+		else if(shadowAlpha > 0)
 		{
 			// A negative distance fades out at 20 per second; otherwise the rate is dist per
 			// second, so higher means faster fading.
-			fadeToNothing -= ((dist < 0) ? 20f : 0.2f * (dist * 5) )  * Time.deltaTime;
-			shadowColor.a = fadeToNothing;
+			shadowAlpha -= ((dist < 0) ? 20f : 0.2f * (dist * 5) )  * Time.deltaTime;
+			shadowColor.a = shadowAlpha;
 			CarshadowMaterial.SetColor("_TintColor", shadowColor);
 		}
 	}

@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// </summary>
 public class ChallengeUi : MonoBehaviour
 {
-    private string[] _generated;
+    private string[] _twoDigits;
 
     public Text BestTime;
 
@@ -36,11 +36,11 @@ public class ChallengeUi : MonoBehaviour
     {
         // Cached two-digit strings avoid a new string per frame. Every index passed in must be 0
         // to 99, or the lookup throws.
-        _generated = new string[100];
+        _twoDigits = new string[100];
 
         for (var i = 0; i < 100; i++)
         {
-            _generated[i] = string.Format("{0:00}", i);
+            _twoDigits[i] = string.Format("{0:00}", i);
         }
     }
 
@@ -65,9 +65,9 @@ public class ChallengeUi : MonoBehaviour
 
         if (GhostNetwork.Instance != null && GhostNetwork.Instance.GhostTime > 0f)
         {
-            TextGhostCurrentTimeMin.text = _generated[Utils.Minutes(GhostNetwork.Instance.GhostTime)];
-            TextGhostCurrentTimeSec.text = _generated[Utils.Seconds(GhostNetwork.Instance.GhostTime)];
-            TextGhostCurrentTimeMillis.text = _generated[Utils.Millis(GhostNetwork.Instance.GhostTime)];
+            TextGhostCurrentTimeMin.text = _twoDigits[Utils.Minutes(GhostNetwork.Instance.GhostTime)];
+            TextGhostCurrentTimeSec.text = _twoDigits[Utils.Seconds(GhostNetwork.Instance.GhostTime)];
+            TextGhostCurrentTimeMillis.text = _twoDigits[Utils.Millis(GhostNetwork.Instance.GhostTime)];
             GhostModeObject.SetActive(true);
         }
         else
@@ -93,7 +93,7 @@ public class ChallengeUi : MonoBehaviour
         if (curMin != _minTemp)
         {
             _minTemp = curMin;
-            TextCurrentTimeMin.text = _generated[_minTemp];
+            TextCurrentTimeMin.text = _twoDigits[_minTemp];
         }
 
         var curSec = Utils.Seconds(currentTime);
@@ -101,10 +101,10 @@ public class ChallengeUi : MonoBehaviour
         if (curSec != _secTemp)
         {
             _secTemp = curSec;
-            TextCurrentTimeSec.text = _generated[_secTemp];
+            TextCurrentTimeSec.text = _twoDigits[_secTemp];
         }
 
-        TextCurrentTimeMillis.text = _generated[Utils.Millis(currentTime)];
+        TextCurrentTimeMillis.text = _twoDigits[Utils.Millis(currentTime)];
 
         // _showingEnd makes this fire once per race. It is cleared again only by CloseButtons.
         if (TrackController.Instance.RaceOver && !_showingEnd)
@@ -196,15 +196,15 @@ public class ChallengeUi : MonoBehaviour
 
                     if (carId > 0)
                     {
-                        var now = GameDataController.Exists("CarPopUpShowNow");
+                        var showNow = GameDataController.Exists("CarPopUpShowNow");
 
-                        if (now) GameDataController.Delete("CarPopUpShowNow");
+                        if (showNow) GameDataController.Delete("CarPopUpShowNow");
 
                         var showCounter = GameDataController.Exists("CarPopUpShowCounter")
                             ? GameDataController.Load<int>("CarPopUpShowCounter")
                             : 1;
 
-                        if (now || SaveGame.Instance.AdResets + 1 >=
+                        if (showNow || SaveGame.Instance.AdResets + 1 >=
                             showCounter * RemoteSettingLoader.CarPopUpRetryCounter)
                         {
                             // The counter becomes gap plus twice itself: with counter 1 and gap 2
