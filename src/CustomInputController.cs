@@ -204,9 +204,9 @@ public class CustomInputController : MonoBehaviour
         }
 
         bool foundOne = false;
-        int tmp = 0;
+        int tries = 0;
 
-        while(!foundOne && tmp < 10)
+        while(!foundOne && tries < 10)
         {
             if(currentButtons.InObjects[selected] != null)
             {
@@ -226,7 +226,7 @@ public class CustomInputController : MonoBehaviour
                 move = -1;
 
             SelectNext(move);
-            tmp++;
+            tries++;
         }
 
         if(!foundOne)
@@ -326,14 +326,14 @@ public class CustomInputController : MonoBehaviour
             // so only the release opens the quit dialog.
             bool cancelButton = Input.GetButtonUp("Cancel");
             bool submitButton = Input.GetButtonDown("Submit");
-            bool b = Input.GetButtonDown("Cancel");
+            bool cancelPressed = Input.GetButtonDown("Cancel");
 
             // TV remotes report raw joystick buttons: 0 submits and 1 cancels.
             if(DeviceSettings.RunningOnTV)
             {
                 cancelButton = Input.GetKeyUp(KeyCode.Joystick1Button1);
                 submitButton = Input.GetKeyDown(KeyCode.Joystick1Button0);
-                b = Input.GetKeyDown(KeyCode.Joystick1Button1);
+                cancelPressed = Input.GetKeyDown(KeyCode.Joystick1Button1);
             }
 
             if(currentButtons != null && (selected > -1) && submitButton && currentButtons.InObjects[selected].GetComponent<Button>() != null)
@@ -342,7 +342,7 @@ public class CustomInputController : MonoBehaviour
             }
 
             //Don't close on main
-            if(currentButtons.InMenu == InputMenu.Main && b)
+            if(currentButtons.InMenu == InputMenu.Main && cancelPressed)
                 return;
             
             //Exit game
