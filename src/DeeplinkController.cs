@@ -25,16 +25,16 @@ public class DeeplinkController : MonoBehaviour
 
 	private void TryDetectURL()
 	{
-		var lURL = AppController.LaunchUrl;
-		if(!lURL.IsEmpty)
+		var launchUrl = AppController.LaunchUrl;
+		if(!launchUrl.IsEmpty)
 		{
-			LoadGhostFromUrl(lURL.AbsoluteUrl);
+			LoadGhostFromUrl(launchUrl.AbsoluteUrl);
 		}
 		else {
-			var lLink = AppController.LaunchUniversalLink;
-			if (!lLink.IsEmpty)
+			var launchLink = AppController.LaunchUniversalLink;
+			if (!launchLink.IsEmpty)
 			{
-				LoadGhostFromUrl(lLink.AbsoluteUrl);
+				LoadGhostFromUrl(launchLink.AbsoluteUrl);
 			}
 		}
 	}
