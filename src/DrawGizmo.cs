@@ -56,25 +56,25 @@ public class DrawGizmo : MonoBehaviour
                 //First sphere is handled by col.center
                 for(int i = 1; i < Mathf.CeilToInt(height / radius); i++)
                 {
-                    Vector3 localH = Vector3.Scale(transform.lossyScale, col.center);
+                    Vector3 sphereCenter = Vector3.Scale(transform.lossyScale, col.center);
                 
                     if(col.direction == 1)
                     {
-                        localH.y += height * .5f;
-                        localH.y -= i * radius;
+                        sphereCenter.y += height * .5f;
+                        sphereCenter.y -= i * radius;
                     }
                     else if(col.direction == 0)
                     {
-                        localH.x += height * .5f;
-                        localH.x -= i * radius;
+                        sphereCenter.x += height * .5f;
+                        sphereCenter.x -= i * radius;
                     }
                     else if(col.direction == 2)
                     {
-                        localH.z += height * .5f;
-                        localH.z -= i * radius;
+                        sphereCenter.z += height * .5f;
+                        sphereCenter.z -= i * radius;
                     }
 
-                    Gizmos.DrawSphere(localH, radius);
+                    Gizmos.DrawSphere(sphereCenter, radius);
                 }
             }
             else
