@@ -19,7 +19,7 @@ public class Ghost : MonoBehaviour {
     /// <summary>
     /// Seconds left after the race ends before the final goal sample is written.
     /// </summary>
-    private float lastPointAdded = 0.2f;
+    private float goalSampleDelay = 0.2f;
 
     /// <summary>
     /// How far ahead of the lap time playback looks. It grows toward 0.3 once the lap timer runs,
@@ -32,14 +32,14 @@ public class Ghost : MonoBehaviour {
     private Dictionary<float, GhostData> ghostDataRecording;
     private Dictionary<float, GhostData> ghostDataPlaying;
     private GhostData recordTempGhost;
-    private GhostData playTempGhost;
+    private GhostData targetSample;
     private float recordTimer;
     private bool ghostIndicatorCreated;
     private float diffOnTime;
 
     Color _tint;
 
-    private Material _ghostTex;
+    private Material _ghostMaterial;
     private bool _noOldGhost;
     private bool _saveGhost;
 
@@ -52,8 +52,8 @@ public class Ghost : MonoBehaviour {
         }
         GhostObj.transform.parent = transform;
         ghostDataRecording = new Dictionary<float, GhostData>();
-        _ghostTex = UIController.Instance.GhostMaterial;
-         _tint = _ghostTex.GetColor(TINT);
+        _ghostMaterial = UIController.Instance.GhostMaterial;
+         _tint = _ghostMaterial.GetColor(TINT);
         if (GhostNetwork.Instance != null && GhostNetwork.Instance.GhostTime>0)
         {
             SetGhostData();
@@ -81,8 +81,8 @@ public class Ghost : MonoBehaviour {
         ghostDataPlaying = GhostNetwork.Instance.GhostData.ToDictionary(entry => entry.Key, entry => entry.Value);
         GhostObj.SetActive(true);
         lastKey = -1f;
-        _ghostTex = UIController.Instance.GhostChallengeMaterial;
-        _tint = _ghostTex.GetColor(TINT);
+        _ghostMaterial = UIController.Instance.GhostChallengeMaterial;
+        _tint = _ghostMaterial.GetColor(TINT);
     }
 
 
@@ -91,13 +91,13 @@ public class Ghost : MonoBehaviour {
         if (GhostObj != null && GhostObj.activeSelf) {
             PlayGhost(Time.fixedDeltaTime);
 
-            if (_ghostTex != null) {
+            if (_ghostMaterial != null) {
 
                 var distToPlayer = Vector3.Distance(Player.transform.position, GhostObj.transform.position);
                 // Alpha is 0.05 beyond 1 unit from the player and shrinks with distance below
                 // that, never under 0.02. At 0.5 units it is 0.025.
-                _tint.a = (distToPlayer > 1f ? RECORD_INTERVAL : Mathf.Max(0.02f, RECORD_INTERVAL * distToPlayer));
-                _ghostTex.SetColor(TINT, _tint);
+                _tint.a = (distToPlayer > 1f ? 0.05f : Mathf.Max(0.02f, 0.05f * distToPlayer));
+                _ghostMaterial.SetColor(TINT, _tint);
 
             }
         }
@@ -120,9 +120,9 @@ public class Ghost : MonoBehaviour {
 				recordTempGhost = new GhostData { position = Player.transform.position, rotation = Player.transform.rotation,inGoal = false};
 	            ghostDataRecording.Add(TrackController.Instance.LapTime, recordTempGhost);
 			}
-        } else if (lastPointAdded > 0f) {
-            lastPointAdded -= delta;
-            if (lastPointAdded <= 0f) {
+        } else if (goalSampleDelay > 0f) {
+            goalSampleDelay -= delta;
+            if (goalSampleDelay <= 0f) {
                 recordTempGhost = new GhostData { position = Player.transform.position, rotation = Player.transform.rotation, inGoal = true};
                 // The goal sample is keyed 0.2 s after the last recorded one and flagged inGoal,
                 // which makes playback hand over to GoToGoal.
@@ -175,16 +175,16 @@ public class Ghost : MonoBehaviour {
                 // 3.05 = 0.061.
                 diffOnTime = nextKey- TrackController.Instance.LapTime-startAhead;
                 if (ghostDataPlaying.ContainsKey(lastKey)) {
-                    playTempGhost = ghostDataPlaying[lastKey];
+                    targetSample = ghostDataPlaying[lastKey];
                 }
                 if (ghostDataPlaying[lastKey].inGoal) {
-					StartCoroutine(GoToGoal(playTempGhost.position, playTempGhost.rotation,delta*(GHOST_EASING+ diffOnTime)));
+					StartCoroutine(GoToGoal(targetSample.position, targetSample.rotation,delta*(GHOST_EASING+ diffOnTime)));
 				}
             }
             // After the goal sample, the coroutine owns the transform, so the lerp stops.
-            if (!playTempGhost.inGoal) {
-                GhostObj.transform.position = Vector3.Lerp(GhostObj.transform.position, playTempGhost.position, delta*(GHOST_EASING + diffOnTime));
-                GhostObj.transform.rotation = Quaternion.Lerp(GhostObj.transform.rotation, playTempGhost.rotation, delta*(GHOST_EASING+ diffOnTime));
+            if (!targetSample.inGoal) {
+                GhostObj.transform.position = Vector3.Lerp(GhostObj.transform.position, targetSample.position, delta*(GHOST_EASING + diffOnTime));
+                GhostObj.transform.rotation = Quaternion.Lerp(GhostObj.transform.rotation, targetSample.rotation, delta*(GHOST_EASING+ diffOnTime));
             } 
         }
     }
@@ -216,13 +216,13 @@ public class Ghost : MonoBehaviour {
         StopAllCoroutines();
         if (ghostDataPlaying != null && ghostDataPlaying.Count > 0) {
             float nextKey = ghostDataPlaying.Keys.FirstOrDefault(x => x >= startAhead);
-            playTempGhost = ghostDataPlaying[nextKey];
+            targetSample = ghostDataPlaying[nextKey];
             lastKey = nextKey;
-            GhostObj.transform.position = playTempGhost.position;
-            GhostObj.transform.rotation = playTempGhost.rotation;
+            GhostObj.transform.position = targetSample.position;
+            GhostObj.transform.rotation = targetSample.rotation;
         }
         // Re-arms the goal sample for the next run.
-        lastPointAdded = 0.2f;
+        goalSampleDelay = 0.2f;
     }
 
 }

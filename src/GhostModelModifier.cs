@@ -13,9 +13,9 @@ public class GhostModelModifier : MonoBehaviour
     {        
         var index = 0;
 
-        foreach (Transform transform in RootTransform)
+        foreach (Transform child in RootTransform)
         {
-            transform.gameObject.SetActive(index == _currentCarIndex);
+            child.gameObject.SetActive(index == _currentCarIndex);
             index++;
         }
     }
