@@ -11,7 +11,7 @@ public class GhostNetwork : MonoBehaviour {
     public static GhostNetwork Instance { get; private set; }
     private const string GhostUrl = "https://ghostshare.example/bestrallyshare/Rally.php";
     private const string GhostShareUrl = "https://ghostshare.example/bestrallyshare/?f=";
-    private const int RandomStringMax = 7;
+    private const int ShareStartCount = 7;
     private const string GameName = "BEST RALLY";
 
     [HideInInspector]
@@ -125,10 +125,9 @@ public class GhostNetwork : MonoBehaviour {
 
 
     private IEnumerator UploadGhost(string json) {
-        var loadingUrl = string.Format("{0}", GhostUrl);
         WWWForm form = new WWWForm();
         form.AddField("g", json);
-        var www = new WWW(loadingUrl, form);
+        var www = new WWW(GhostUrl, form);
 
         yield return www;
         if (!string.IsNullOrEmpty(www.error)) {
@@ -136,11 +135,11 @@ public class GhostNetwork : MonoBehaviour {
             MenuPopUpContainer.Instance.OpenGhostError(GhostErrorPopUp.GhostError.SendingFailed);
         } else {
             GhostLoading = false;
-            var levelDataReceived = Encoding.UTF8.GetString(www.bytes);
-            if (string.IsNullOrEmpty(levelDataReceived) || levelDataReceived.Contains("error")) {
+            var shareId = Encoding.UTF8.GetString(www.bytes);
+            if (string.IsNullOrEmpty(shareId) || shareId.Contains("error")) {
                 MenuPopUpContainer.Instance.OpenGhostError(GhostErrorPopUp.GhostError.SendingFailed);
             } else {
-                ShareSheet.Share(GetShareText() + levelDataReceived);
+                ShareSheet.Share(GetShareText() + shareId);
             }
         }
     }
@@ -148,15 +147,14 @@ public class GhostNetwork : MonoBehaviour {
     private static string GetShareText() {
         // The int upper bound of Random.Range is exclusive, so this picks ShareStart1 to
         // ShareStart7.
-        var randomShareStart = string.Format("Locale.ShareStart{0}", UnityEngine.Random.Range(1, RandomStringMax + 1));
+        var randomShareStart = string.Format("Locale.ShareStart{0}", UnityEngine.Random.Range(1, ShareStartCount + 1));
         var shareTextStart = LocalizationLoader.Instance.GetText(randomShareStart);
         shareTextStart = string.Format(shareTextStart, GameName);
         var bestTime = SceneLoader.Instance.Current.Storage.GetBestTime();
         var ghostTime = Utils.FormatTime(bestTime);
         var shareTextMiddle = LocalizationLoader.Instance.GetText("Locale.ShareMiddle");
         shareTextMiddle = string.Format(shareTextMiddle, SceneLoader.Instance.Current.VisibleName, ghostTime);
-        var shareText = string.Format("{0} {1} {2}", shareTextStart, shareTextMiddle, GhostShareUrl);
-        return shareText;
+        return string.Format("{0} {1} {2}", shareTextStart, shareTextMiddle, GhostShareUrl);
     }
 
     #endregion
@@ -166,9 +164,9 @@ public class GhostNetwork : MonoBehaviour {
     /// A sample has the form "x;y;z|ex;ey;ez", where the second part is Euler angles. It counts as
     /// the goal sample whenever the text contains "g".
     /// </summary>
-    private static GhostData ToGhostData(string json) {
-        var posAndRot = Convert.ToString(json).Split('|');
-        return new GhostData { position = StringToVector3(posAndRot[0]), rotation = Quaternion.Euler(StringToVector3(posAndRot[1])), inGoal = json.Contains("g")};
+    private static GhostData ToGhostData(string sample) {
+        var posAndRot = sample.Split('|');
+        return new GhostData { position = StringToVector3(posAndRot[0]), rotation = Quaternion.Euler(StringToVector3(posAndRot[1])), inGoal = sample.Contains("g")};
     }
 
     public void ClearGhost() {
@@ -181,7 +179,7 @@ public class GhostNetwork : MonoBehaviour {
     }
 
     private static Vector3 StringToVector3(string vec) {
-		var parts = Convert.ToString(vec).Split(';');
+		var parts = vec.Split(';');
 		// Components are integers in hundredths. "1250;-30;400" becomes (12.5, -0.3, 4).
 		return new Vector3(Convert.ToInt32(parts[0]) / 100.0f, Convert.ToInt32(parts[1]) / 100.0f, Convert.ToInt32(parts[2]) / 100.0f);
     }
