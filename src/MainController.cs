@@ -66,10 +66,10 @@ public class MainController : ControllerBase {
 
 	public override void Awake() {
 		base.Awake();
-		string text = SceneManager.GetActiveScene().name;
+		string sceneName = SceneManager.GetActiveScene().name;
 		// Only the main menu and splash scenes force this object active; in other scenes its state
 		// is left as authored.
-		if (text.Equals(Main.MainMenuName) || text.Equals("Splash")) {
+		if (sceneName.Equals(Main.MainMenuName) || sceneName.Equals("Splash")) {
 			gameObject.SetActive(true);
 		}
 	}
@@ -320,10 +320,10 @@ public class MainController : ControllerBase {
 	}
 
 	/// <summary>
-	/// Waits waitTime, then moves the camera from pos1 to target over time seconds, shaped by the
+	/// Waits waitTime, then moves the camera from start to target over time seconds, shaped by the
 	/// curve; time must be above zero.
 	/// </summary>
-	private System.Collections.IEnumerator Move(Vector3 pos1, Vector3 target, AnimationCurve ac, float time, float waitTime) {
+	private System.Collections.IEnumerator Move(Vector3 start, Vector3 target, AnimationCurve curve, float time, float waitTime) {
 		float timer = 0f;
 		while (timer <= waitTime) {
 			timer += Time.deltaTime;
@@ -333,7 +333,7 @@ public class MainController : ControllerBase {
 		while (timer <= time) {
 			// E.g. time 0.5 and timer 0.25 samples the curve at 0.5; the last frame may stop short
 			// of curve input 1.
-			SceneCamera.position = Vector3.Lerp(pos1, target, ac.Evaluate(timer / time));
+			SceneCamera.position = Vector3.Lerp(start, target, curve.Evaluate(timer / time));
 			timer += Time.deltaTime;
 			yield return null;
 		}
