@@ -36,9 +36,9 @@ public class MenuAchievementScrollList : MonoBehaviour {
 	private void OnEnable() {
 		// Items copied on a previous enable carry "Clone" in their names and are removed so the
 		// list is rebuilt rather than appended to.
-		foreach (MenuAchievementItem componentsInChild in MenuItem.transform.parent.GetComponentsInChildren<MenuAchievementItem>()) {
-			if (componentsInChild.gameObject.name.Contains("Clone")) {
-				UnityEngine.Object.Destroy(componentsInChild.gameObject);
+		foreach (MenuAchievementItem item in MenuItem.transform.parent.GetComponentsInChildren<MenuAchievementItem>()) {
+			if (item.gameObject.name.Contains("Clone")) {
+				UnityEngine.Object.Destroy(item.gameObject);
 			}
 		}
 		int count = AchievementController.Instance.Achievements.Count;
@@ -48,9 +48,9 @@ public class MenuAchievementScrollList : MonoBehaviour {
 		// index.
 		_panel.Inputs.InObjects = new GameObject[count];
 		for (int i = 0; i < count; i++) {
-			AchievementController.LocalAchievement la = AchievementController.Instance.Achievements[i];
+			AchievementController.LocalAchievement achievement = AchievementController.Instance.Achievements[i];
 			MenuAchievementItem menuAchievementItem = UnityEngine.Object.Instantiate(MenuItem, MenuItem.transform.parent);
-			menuAchievementItem.UpdateDetails(la, i);
+			menuAchievementItem.UpdateDetails(achievement, i);
 			menuAchievementItem.gameObject.SetActive(value: true);
 			_panel.Inputs.InObjects[i] = menuAchievementItem.gameObject;
 			_items[i] = menuAchievementItem;
@@ -82,17 +82,16 @@ public class MenuAchievementScrollList : MonoBehaviour {
 			// object.
 			if (DeviceSettings.RunningOnTV) {
 				GcButton.SetActive(value: false);
-				GameObject gameObject = _topPanel.Inputs.InObjects[0];
+				GameObject firstInput = _topPanel.Inputs.InObjects[0];
 				_topPanel.Inputs.InObjects = new GameObject[1];
-				_topPanel.Inputs.InObjects[0] = gameObject;
+				_topPanel.Inputs.InObjects[0] = firstInput;
 			}
 		}
 		if (_panelId == 0 && _lastItem != CustomInputController.Instance.GetSelected()) {
 			_lastItem = CustomInputController.Instance.GetSelected();
 			// The item to centre is clamped to index 1 through Length-2 so the first and last rows
 			// are not pulled to the edge; only x is scrolled.
-			Vector2 vector = (Vector2)Scroller.transform.InverseTransformPoint(_contentRect.position) - (Vector2)Scroller.transform.InverseTransformPoint(_items[Mathf.Min(Mathf.Max(1, _lastItem), _items.Length - 2)].transform.position);
-			_scrollTarget = vector;
+			_scrollTarget = (Vector2)Scroller.transform.InverseTransformPoint(_contentRect.position) - (Vector2)Scroller.transform.InverseTransformPoint(_items[Mathf.Min(Mathf.Max(1, _lastItem), _items.Length - 2)].transform.position);
 			_scrollTarget.y = _contentRect.anchoredPosition.y;
 			_moveUsed = true;
 		}
