@@ -59,9 +59,9 @@ public class MenuPopUpContainer : MonoBehaviour
     void Start()
     {
         // Pushes the canvas to z = -200 so it sits in front of the rest of the menu.
-        var t = GetComponent<RectTransform>().localPosition;
-        t.z = -200;
-        GetComponent<RectTransform>().localPosition = t;
+        var position = GetComponent<RectTransform>().localPosition;
+        position.z = -200;
+        GetComponent<RectTransform>().localPosition = position;
         if (DeviceSettings.IsIphoneX)
         {
             GetComponent<CanvasScaler>().matchWidthOrHeight = 0.35f;
@@ -71,9 +71,9 @@ public class MenuPopUpContainer : MonoBehaviour
         }
         CarPopup.gameObject.SetActive(false);
         // The car pop-up's x is set to 0 after being hidden, whatever the scene had placed there.
-        t = CarPopup.GetComponent<RectTransform>().anchoredPosition;
-        t.x = 0f;
-        CarPopup.GetComponent<RectTransform>().anchoredPosition = t;
+        position = CarPopup.GetComponent<RectTransform>().anchoredPosition;
+        position.x = 0f;
+        CarPopup.GetComponent<RectTransform>().anchoredPosition = position;
     }
 
     void OnLanguageChanged(SmartLocalization.LanguageManager languagemanager)
@@ -437,8 +437,8 @@ public class MenuPopUpContainer : MonoBehaviour
         {
             // Expects a text asset under Resources/DevGhost named after the scene stored by
             // OpenDevGhostPopUp.
-            var r = Resources.Load<TextAsset>(string.Format("DevGhost/{0}", _sceneName));
-            GhostNetwork.Instance.ReadGhostData(System.Text.Encoding.UTF8.GetString(r.bytes));
+            var ghostAsset = Resources.Load<TextAsset>(string.Format("DevGhost/{0}", _sceneName));
+            GhostNetwork.Instance.ReadGhostData(System.Text.Encoding.UTF8.GetString(ghostAsset.bytes));
         }
 
         DevModePopup.Close();
