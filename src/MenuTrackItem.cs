@@ -27,7 +27,7 @@ public class MenuTrackItem : MonoBehaviour
     [HideInInspector]
     public int LeaderboardId;
 
-	float _playEffect;
+	float _unlockEffectDelay;
 
     public void ButtonOpenGameCenter()
     {
@@ -48,9 +48,9 @@ public class MenuTrackItem : MonoBehaviour
     {
         // Counts down the delay set by PlayUnlockEffect; the effect fires once, on the frame it
         // crosses zero.
-        if (_playEffect <= 0) return;
-        _playEffect -= Time.deltaTime;
-        if (_playEffect <= 0f)
+        if (_unlockEffectDelay <= 0) return;
+        _unlockEffectDelay -= Time.deltaTime;
+        if (_unlockEffectDelay <= 0f)
         {
             LevelUnlockEffect.gameObject.SetActive(true);
             AudioController.Instance.Play(AudioTag.AudioTagEffect.LevelUnlock);
@@ -65,7 +65,7 @@ public class MenuTrackItem : MonoBehaviour
         {
             // The lock stays visible for half a second, then the unlock animation plays and hides
             // it.
-            _playEffect = 0.5f;
+            _unlockEffectDelay = 0.5f;
             LockObject.SetActive(true);
         }
         else

@@ -41,7 +41,7 @@ public class MenuTrackScrollList : MonoBehaviour {
 
     public UnityEngine.UI.Text NextCarInCounterText;
 
-    private bool _firstTimer;
+    private bool _updatedBefore;
 
     /// <summary>
     /// Navigation row: -1 is the top panel, 0 the track buttons, 1 the leaderboard buttons.
@@ -151,10 +151,10 @@ public class MenuTrackScrollList : MonoBehaviour {
             // Seeds the lock state that UpdateItems compares against to trigger unlock effects.
             _locks[i] = newItem.LockObject.activeSelf;
             newItem.gameObject.SetActive(true);
-            int tmp = i;
+            int trackId = i;
             // Copies the loop index so each listener keeps its own track id rather than the final
             // value of i.
-            newItem.TrackButton.onClick.AddListener(() => StartLevel(tmp));
+            newItem.TrackButton.onClick.AddListener(() => StartLevel(trackId));
             _items[i] = newItem;
 
             if (tv) {
@@ -277,8 +277,8 @@ public class MenuTrackScrollList : MonoBehaviour {
             _locks[i] = item.LockObject.activeSelf;
 
             if (needUnlockEffect) {
-                // _firstTimer is false only on the first pass after creation.
-                item.PlayUnlockEffect(_firstTimer);
+                // _updatedBefore is false only on the first pass after creation.
+                item.PlayUnlockEffect(_updatedBefore);
                 _lastLevel = i;
 				if (_group == 0) {					
 					GameDataController.Save<int> (_lastLevel, "LastOpened");
@@ -291,7 +291,7 @@ public class MenuTrackScrollList : MonoBehaviour {
 
             item.gameObject.SetActive(true);
         }
-        _firstTimer = true;
+        _updatedBefore = true;
         GameCenterObject.SetActive(false);
 
         if (addCars) {
@@ -521,8 +521,8 @@ public class MenuTrackScrollList : MonoBehaviour {
 
         for (int i = 0; i < _items.Length; i++) {
             // Leaderboard ids are matched by prefixing the item's LeaderboardId with "BRally".
-            string checkboard = string.Format("BRally{0}", _items[i].LeaderboardId);
-            if (checkboard.Equals(boardGcId))
+            string boardId = string.Format("BRally{0}", _items[i].LeaderboardId);
+            if (boardId.Equals(boardGcId))
             {
                 _items[i].SetScore(rank);
                 break;
