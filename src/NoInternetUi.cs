@@ -13,14 +13,14 @@ public class NoInternetUi : MonoBehaviour {
     /// disabled.
     /// </summary>
     private bool _closing = false;
-    private float _closingTimer;
+    private float _closeButtonDelay;
 
     private void OnEnable() {
         _closing = false;
         NoAdsPrizeText.text = UnityIAPManager.Instance.GetNoAdsPrize();
         CloseButton.SetActive(false);
         // The close button appears only after 2.5 s of unscaled time.
-        _closingTimer = 2.5f;
+        _closeButtonDelay = 2.5f;
     }
 
     public void ButtonBuyNoAds() {
@@ -39,9 +39,9 @@ public class NoInternetUi : MonoBehaviour {
     }
 
     private void Update() {
-        if (_closingTimer > 0f) {
-            _closingTimer -= Time.unscaledDeltaTime;
-            if (_closingTimer <= 0f) {
+        if (_closeButtonDelay > 0f) {
+            _closeButtonDelay -= Time.unscaledDeltaTime;
+            if (_closeButtonDelay <= 0f) {
                 CloseButton.SetActive(true);
             }
         }

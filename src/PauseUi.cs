@@ -16,13 +16,13 @@ public class PauseUi : MonoBehaviour {
             return;
             
         RaceName.text = SceneLoader.Instance.Current.VisibleName;
-        float bestTime = SceneLoader.Instance.Current.Storage.GetBestTime();
-        BestTime.text = string.Format("{0}", bestTime > 0 ? Utils.FormatTime(bestTime) : "-");
-        bestTime = SceneLoader.Instance.Current.Target1;
-        Target1.text = string.Format("{0}", bestTime > 0 ? Utils.FormatTime(bestTime) : "-");
-        bestTime = SceneLoader.Instance.Current.Target2;
-        Target2.text = string.Format("{0}", bestTime > 0 ? Utils.FormatTime(bestTime) : "-");
-        bestTime = SceneLoader.Instance.Current.Target3;
-        Target3.text = string.Format("{0}", bestTime > 0 ? Utils.FormatTime(bestTime) : "-");
+        float time = SceneLoader.Instance.Current.Storage.GetBestTime();
+        BestTime.text = string.Format("{0}", time > 0 ? Utils.FormatTime(time) : "-");
+        time = SceneLoader.Instance.Current.Target1;
+        Target1.text = string.Format("{0}", time > 0 ? Utils.FormatTime(time) : "-");
+        time = SceneLoader.Instance.Current.Target2;
+        Target2.text = string.Format("{0}", time > 0 ? Utils.FormatTime(time) : "-");
+        time = SceneLoader.Instance.Current.Target3;
+        Target3.text = string.Format("{0}", time > 0 ? Utils.FormatTime(time) : "-");
     }
 }
