@@ -29,7 +29,7 @@ public class RaceOverUi : MonoBehaviour
 
         var race = GameModeController.Instance.CurrentCup.GetCurrentRace();
         // Standings before this race: every race except the current one.
-        var totalThings = new Dictionary<int, int>(race.PlayerPoints.Count);
+        var scoresBeforeRace = new Dictionary<int, int>(race.PlayerPoints.Count);
         // Standings including the current race; the coroutine shows these second.
         _totalScores = new Dictionary<int, int>(race.PlayerPoints.Count);
         foreach (var rac in GameModeController.Instance.CurrentCup.Races)
@@ -48,8 +48,8 @@ public class RaceOverUi : MonoBehaviour
                     var player = rac.GoalOrder[i];
                     // RaceDetail is a template. Each row is a clone under its parent, and the
                     // template itself stays inactive.
-                    var tt = Instantiate(RaceDetail.gameObject, RaceDetail.transform.parent);
-                    var detail = tt.GetComponent<PlayerRaceDetails>();
+                    var row = Instantiate(RaceDetail.gameObject, RaceDetail.transform.parent);
+                    var detail = row.GetComponent<PlayerRaceDetails>();
                     detail.PlayerName.text = player == 1 ? "YOU" : ("Player " + player);
                     detail.Points.text = string.Empty + rac.PlayerPoints[player];
                     detail.Position.text = string.Empty + (i + 1);
@@ -62,13 +62,13 @@ public class RaceOverUi : MonoBehaviour
                 {
                     if (!isCurrent)
                     {
-                        if (totalThings.ContainsKey(k))
+                        if (scoresBeforeRace.ContainsKey(k))
                         {
-                            totalThings[k] += rac.PlayerPoints[k];
+                            scoresBeforeRace[k] += rac.PlayerPoints[k];
                         }
                         else
                         {
-                            totalThings.Add(k, rac.PlayerPoints[k]);
+                            scoresBeforeRace.Add(k, rac.PlayerPoints[k]);
                         }
                     }
 
@@ -85,15 +85,15 @@ public class RaceOverUi : MonoBehaviour
         }
         TotalDetail.transform.parent.gameObject.SetActive(false);
         // OrderByDescending is stable, so tied players keep their first-seen order.
-        var scorers = totalThings.OrderByDescending(c => c.Value).Select(c => c.Key).ToList();
+        var scorers = scoresBeforeRace.OrderByDescending(c => c.Value).Select(c => c.Key).ToList();
         var counter = 1;
         foreach (var i in scorers)
         {
-            Debug.Log("total points for player " + i + " = " + totalThings[i]);
+            Debug.Log("total points for player " + i + " = " + scoresBeforeRace[i]);
             var d = Instantiate(TotalDetail.gameObject, TotalDetail.transform.parent);
             var comp = d.GetComponent<PlayerRaceDetails>();
             comp.PlayerName.text = i == 1 ? "YOU" : ("Player " + i);
-            comp.Points.text = string.Empty + totalThings[i];
+            comp.Points.text = string.Empty + scoresBeforeRace[i];
             comp.Position.text = string.Empty + counter;
             comp.gameObject.SetActive(true);
             counter++;
