@@ -216,21 +216,20 @@ public class SceneLoader : MonoBehaviour
 
     public void SaveSceneStorage(string sceneName, SceneStorage storage)
     {
-        var s = Scenes.Find(x => x.SceneName == sceneName);
-        if (s == null)
+        var sd = Scenes.Find(x => x.SceneName == sceneName);
+        if (sd == null)
         {
             return;
         }
 
-        s.Storage = storage;
+        sd.Storage = storage;
         var fileName = string.Format("{0}{1}", STORAGE_PREFIX, sceneName);
-        GameDataController.Save(s.Storage.ToJson(true), fileName);
+        GameDataController.Save(sd.Storage.ToJson(true), fileName);
     }
 
     private static SceneStorage GetDefaultStorage(SceneDetails sd)
     {
-        var ds = new SceneStorage();
-        return ds;
+        return new SceneStorage();
     }
     /// <summary>
     /// A file ending early falls back to a default storage, and other exceptions propagate.
@@ -376,10 +375,10 @@ public class SceneLoader : MonoBehaviour
     {
         var scene = GetScene(track);
         if (scene == null || scene.Storage == null) return -1;
-        var ss = GetGroupScenes(scene.Group);
-        for (var i = 0; i < ss.Count; i++)
+        var groupScenes = GetGroupScenes(scene.Group);
+        for (var i = 0; i < groupScenes.Count; i++)
         {
-            if (ss[i].SceneName.Equals(scene.SceneName))
+            if (groupScenes[i].SceneName.Equals(scene.SceneName))
             {
                 if (FindObjectOfType<MainController>() != null)
                     FindObjectOfType<MainController>().SelectedGroup = scene.Group;
@@ -393,22 +392,22 @@ public class SceneLoader : MonoBehaviour
     public Dictionary<string, object> ToJson()
     {
         var cloudData = new Dictionary<string, object>();
-        foreach (var ss in Scenes)
+        foreach (var sd in Scenes)
         {
             // Add throws if two scenes share a name.
-            cloudData.Add(ss.SceneName, ss.Storage.ToCloudString());
+            cloudData.Add(sd.SceneName, sd.Storage.ToCloudString());
         }
         return cloudData;
     }
 
     public void FromJson(Dictionary<string, object> sData)
     {
-        foreach (var ss in Scenes)
+        foreach (var sd in Scenes)
         {
             // Scenes absent from the data keep their current storage.
-            if (sData.ContainsKey(ss.SceneName))
+            if (sData.ContainsKey(sd.SceneName))
             {
-                ss.Storage.FromCloudString(sData[ss.SceneName] as string);
+                sd.Storage.FromCloudString(sData[sd.SceneName] as string);
             }
         }
     }
@@ -417,20 +416,20 @@ public class SceneLoader : MonoBehaviour
     /// Uses the same early-stop rule as CalculateStarCount, but for one group, without ad stars and
     /// without storing the result.
     /// </summary>
-    public int CalculateStarCountForGroup(int p0)
+    public int CalculateStarCountForGroup(int group)
     {
         var count = 0;
         #region GROUP 1
-        var group1Scenes = GetGroupScenes(p0);
-        for (int i = 0; i < group1Scenes.Count; i++)
+        var groupScenes = GetGroupScenes(group);
+        for (int i = 0; i < groupScenes.Count; i++)
         {
 
-            var gs = group1Scenes[i];
-            var level1Time = gs.Storage.GetBestTime();
-            if (level1Time <= 0) break;
-            count += level1Time > 0 && level1Time <= gs.Target1 ? 1 : 0;
-            count += level1Time > 0 && level1Time <= gs.Target2 ? 1 : 0;
-            count += level1Time > 0 && level1Time <= gs.Target3 ? 1 : 0;
+            var gs = groupScenes[i];
+            var levelTime = gs.Storage.GetBestTime();
+            if (levelTime <= 0) break;
+            count += levelTime > 0 && levelTime <= gs.Target1 ? 1 : 0;
+            count += levelTime > 0 && levelTime <= gs.Target2 ? 1 : 0;
+            count += levelTime > 0 && levelTime <= gs.Target3 ? 1 : 0;
         }
             #endregion
 
