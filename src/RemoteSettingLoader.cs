@@ -86,16 +86,16 @@ public class RemoteSettingLoader : MonoBehaviour
     {
         if (string.IsNullOrEmpty(data)) return;
         if (!data.Contains(";")) return;
-        var split = System.Convert.ToString(data).Split(';');
+        var split = data.Split(';');
         if (split.Length != 3) return;
-        float[] array = new float[3];
-        for (int i = 0; i < array.Length; i++)
+        float[] times = new float[3];
+        for (int i = 0; i < times.Length; i++)
         {
             // Parsed with the invariant culture, so "9.5" reads the same on every device.
-            array[i] = System.Convert.ToSingle(split[i], System.Globalization.CultureInfo.InvariantCulture);
+            times[i] = System.Convert.ToSingle(split[i], System.Globalization.CultureInfo.InvariantCulture);
         }
-        sd.Target1 = array[0] > 0 ? array[0] : sd.Target1;
-        sd.Target2 = array[1] > 0 ? array[1] : sd.Target2;
-        sd.Target3 = array[2] > 0 ? array[2] : sd.Target3;
+        sd.Target1 = times[0] > 0 ? times[0] : sd.Target1;
+        sd.Target2 = times[1] > 0 ? times[1] : sd.Target2;
+        sd.Target3 = times[2] > 0 ? times[2] : sd.Target3;
     }
 }

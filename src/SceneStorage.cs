@@ -35,9 +35,9 @@ public class SceneStorage
     /// <summary>
     /// Accepts three or four fields; the fourth (DevBeaten) is optional for older strings.
     /// </summary>
-    public void FromCloudString(string json)
+    public void FromCloudString(string data)
     {
-        var split = System.Convert.ToString(json).Split(';');
+        var split = data.Split(';');
         if (split.Length != 3 && split.Length != 4) return;
         var timeText = split[0];
         var time = System.Convert.ToSingle(timeText, CultureInfo.InvariantCulture);
@@ -89,11 +89,11 @@ public class SceneStorage
             // collapse to the first.
             var key = pair.Key.ToString("0.000", CultureInfo.InvariantCulture);
             if (!result.ContainsKey(key))
-                result.Add(key, GetGhostData(pair.Value));
+                result.Add(key, GhostDataToString(pair.Value));
         }
         return result;
     }
-    static string GetGhostData(GhostData ghost)
+    static string GhostDataToString(GhostData ghost)
     {
         var result = string.Format("{0}|{1}", Vector3ToString(ghost.position), Vector3ToString(ghost.rotation.eulerAngles));
         if (ghost.inGoal) result = string.Format("{0}|g", result);
@@ -122,16 +122,16 @@ public class SceneStorage
                 GhostData.Add(float.Parse(kvp.Key, NumberFormatInfo.InvariantInfo), ToGhostData(kvp.Value as string));
         }
     }
-    static GhostData ToGhostData(string json)
+    static GhostData ToGhostData(string data)
     {
-        var parts = System.Convert.ToString(json).Split('|');
+        var parts = data.Split('|');
 
         // inGoal checks the whole string for "g", not just the trailing "|g" field.
-        return new GhostData() {position = StringToVector3(parts[0]), rotation = Quaternion.Euler(StringToVector3(parts[1])), inGoal = json.Contains("g")};
+        return new GhostData() {position = StringToVector3(parts[0]), rotation = Quaternion.Euler(StringToVector3(parts[1])), inGoal = data.Contains("g")};
     }
     static Vector3 StringToVector3(string vec)
     {
-        var split = System.Convert.ToString(vec).Split(';');
+        var split = vec.Split(';');
         return new Vector3(System.Convert.ToInt32(split[0])/100f, System.Convert.ToInt32(split[1])/100f, System.Convert.ToInt32(split[2])/100f);
     }
     public float GetBestTime()
