@@ -62,7 +62,7 @@ public class SaveGame : MonoBehaviour
     /// </summary>
     public void FromJson(Dictionary<string, object> json, bool save = false)
     {
-        TimePlayed = (float)Mathf.Max(TimePlayed, json.ContainsKey("TimePlayed") ? System.Convert.ToSingle(json["TimePlayed"]) : 0.0f);
+        TimePlayed = Mathf.Max(TimePlayed, json.ContainsKey("TimePlayed") ? System.Convert.ToSingle(json["TimePlayed"]) : 0.0f);
         IAPDone = Mathf.Max(IAPDone, json.ContainsKey("IAPDone") ? System.Convert.ToInt32(json["IAPDone"]) : 0);
         NoHits = Mathf.Max(NoHits, json.ContainsKey("NoHits") ? System.Convert.ToInt32(json["NoHits"]) : 0);
         Resets = Mathf.Max(Resets, json.ContainsKey("Resets") ? System.Convert.ToInt32(json["Resets"]) : 0);
