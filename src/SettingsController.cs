@@ -11,7 +11,7 @@ public class SettingsController : MonoBehaviour
     private const string MusicVolumeKey = "SetMusic";
     private const string EffectsVolumeKey = "SetEffects";
     private const string LocaleKey = "SetLocale";
-    private const int MaxVolume = 5;
+    public const int MaxVolume = 5;
 
     public static SettingsController Instance { get; private set; }
 

@@ -90,7 +90,7 @@ public class SettingsUI : MonoBehaviour
     public void SetMusicValue()
     {
         SettingsController.Instance.MusicVolume++;
-        if (SettingsController.Instance.MusicVolume > 5)
+        if (SettingsController.Instance.MusicVolume > SettingsController.MaxVolume)
         {
             SettingsController.Instance.MusicVolume = 0;
         }
@@ -107,7 +107,7 @@ public class SettingsUI : MonoBehaviour
     public void SetEffectsValue()
     {
         SettingsController.Instance.EffectsVolume++;
-        if (SettingsController.Instance.EffectsVolume > 5)
+        if (SettingsController.Instance.EffectsVolume > SettingsController.MaxVolume)
         {
             SettingsController.Instance.EffectsVolume = 0;
         }
