@@ -3,7 +3,7 @@ using UnityEngine.SceneManagement;
 
 public class Splash : MonoBehaviour
 {
-    private AsyncOperation _aOperation;
+    private AsyncOperation _loadOperation;
     private bool _done;
     private bool _deleted;
     private bool _loadingStarted;
@@ -28,14 +28,14 @@ public class Splash : MonoBehaviour
         if (!_loadingStarted && _timer > 0.2f)
         {
             _loadingStarted = true;
-            _aOperation = SceneManager.LoadSceneAsync(1, LoadSceneMode.Additive);
+            _loadOperation = SceneManager.LoadSceneAsync(1, LoadSceneMode.Additive);
         }
         if (_done)
         {
             Destroy(gameObject);
             _deleted = true;
         }
-        if (_timer > 2.0f && _aOperation.isDone)
+        if (_timer > 2.0f && _loadOperation.isDone)
         {
             _done = true;
             if (_skipServiceConnection || GameCenter.Instance == null || DeviceSettings.RunningOnTV)
