@@ -26,7 +26,7 @@ namespace UnityEngine
         static readonly List<(Object obj, double due)> destroys = new List<(Object, double)>();
         static readonly Stack<SceneData> building = new Stack<SceneData>();
         static readonly Dictionary<(Type, string), MethodInfo> methods = new Dictionary<(Type, string), MethodInfo>();
-        static SceneData ddol, prefabs = new SceneData { name = "(prefabs)", loaded = false };
+        static SceneData dontDestroyScene, prefabs = new SceneData { name = "(prefabs)", loaded = false };
         static bool inStep, detached;
         static int dispatching;
         static double fixedAccumulator;
@@ -42,7 +42,7 @@ namespace UnityEngine
             foreach (var r in prefabs.roots) MarkDestroyed(r);
             prefabs.roots.Clear();
             registered.Clear(); scenes.Clear(); dispatching = 0; posts.Clear(); loads.Clear(); destroys.Clear(); building.Clear(); Exceptions.Clear();
-            ddol = null; ActiveScene = null; inStep = false; detached = false; fixedAccumulator = 0; QuitRequested = false;
+            dontDestroyScene = null; ActiveScene = null; inStep = false; detached = false; fixedAccumulator = 0; QuitRequested = false;
             FrameTime = 1 / 60f;
             Time.Reset(); Input.Reset(); Coroutines.Reset(); Physics.Reset();
             Application.Reset(); Screen.Reset(); Resources.Reset();
@@ -81,9 +81,9 @@ namespace UnityEngine
             {
                 Time.Advance(FrameTime);
                 Input.Frame();
-                var p = posts.ToArray();
+                var posted = posts.ToArray();
                 posts.Clear();
-                foreach (var a in p) Guard(a);
+                foreach (var a in posted) Guard(a);
                 RunLoads(false);
                 StartPass();
                 fixedAccumulator += Time._delta;
@@ -113,9 +113,9 @@ namespace UnityEngine
 
         static void RunLoads(bool syncOnly)
         {
-            var l = loads.FindAll(r => !syncOnly || r.op == null);
-            loads.RemoveAll(r => l.Contains(r));
-            foreach (var r in l)
+            var due = loads.FindAll(r => !syncOnly || r.op == null);
+            loads.RemoveAll(r => due.Contains(r));
+            foreach (var r in due)
             {
                 Load(r.scene, r.mode);
                 if (r.op != null) r.op.isDone = true;
@@ -162,7 +162,7 @@ namespace UnityEngine
         static IEnumerable<SceneData> AllScenes()
         {
             foreach (var s in scenes.ToArray()) yield return s;
-            if (ddol != null) yield return ddol;
+            if (dontDestroyScene != null) yield return dontDestroyScene;
         }
 
         internal static IEnumerable<GameObject> LiveObjects(bool activeOnly)
@@ -250,15 +250,15 @@ namespace UnityEngine
 
         static void Sync(GameObject go)
         {
-            bool should = IsLive(go) && go.activeInHierarchy;
-            if (should != go._activeNotified)
+            bool active = IsLive(go) && go.activeInHierarchy;
+            if (active != go._activeNotified)
             {
-                go._activeNotified = should;
+                go._activeNotified = active;
                 foreach (var c in go._components.ToArray())
                 {
-                    if (go._activeNotified != should) break;
+                    if (go._activeNotified != active) break;
                     if (c._destroyed) continue;
-                    if (should) Activate(c); else Deactivate(c);
+                    if (active) Activate(c); else Deactivate(c);
                 }
             }
             foreach (var ch in go._transform._children.ToArray()) Sync(ch._gameObject);
@@ -306,16 +306,16 @@ namespace UnityEngine
         {
             if (go._transform is RectTransform rt) return rt;
             var old = go._transform;
-            var n = new RectTransform { localPosition = old.localPosition, localRotation = old.localRotation, localScale = old.localScale };
-            n._gameObject = go;
-            n._parent = old._parent;
-            n._children.AddRange(old._children);
-            foreach (var ch in n._children) ch._parent = n;
-            if (old._parent != null) old._parent._children[old._parent._children.IndexOf(old)] = n;
-            go._components[go._components.IndexOf(old)] = n;
-            go._transform = n;
+            var rect = new RectTransform { localPosition = old.localPosition, localRotation = old.localRotation, localScale = old.localScale };
+            rect._gameObject = go;
+            rect._parent = old._parent;
+            rect._children.AddRange(old._children);
+            foreach (var ch in rect._children) ch._parent = rect;
+            if (old._parent != null) old._parent._children[old._parent._children.IndexOf(old)] = rect;
+            go._components[go._components.IndexOf(old)] = rect;
+            go._transform = rect;
             old._destroyed = true;
-            return n;
+            return rect;
         }
 
         internal static void Reparent(Transform t, Transform parent, bool worldStays)
@@ -324,7 +324,7 @@ namespace UnityEngine
             for (var p = parent; p != null; p = p._parent)
                 if (p == t) { Debug.LogError("Cannot make a transform a child of itself"); return; }
             var go = t._gameObject;
-            var wp = t.position; var wr = t.rotation; var ws = t.lossyScale;
+            var worldPosition = t.position; var worldRotation = t.rotation; var worldScale = t.lossyScale;
             var scene = RootOf(go)._scene;
             if (t._parent != null) t._parent._children.Remove(t); else if (scene != null) scene.roots.Remove(go);
             t._parent = parent;
@@ -332,9 +332,9 @@ namespace UnityEngine
             else { go._scene = scene; if (scene != null) scene.roots.Add(go); }
             if (worldStays)
             {
-                t.position = wp;
-                t.rotation = wr;
-                t.localScale = parent == null ? ws : Transform.Divide(ws, parent.lossyScale);
+                t.position = worldPosition;
+                t.rotation = worldRotation;
+                t.localScale = parent == null ? worldScale : Transform.Divide(worldScale, parent.lossyScale);
             }
             UpdateActivation(go);
         }
@@ -344,11 +344,11 @@ namespace UnityEngine
             var go = target as GameObject ?? (target as Component)?._gameObject;
             if (go == null || go._destroyed) return;
             if (go._transform._parent != null) { Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects or components on root GameObjects."); return; }
-            if (go._scene == null || !go._scene.loaded || go._scene == ddol) return;
-            if (ddol == null) ddol = new SceneData { name = "DontDestroyOnLoad", buildIndex = -1 };
+            if (go._scene == null || !go._scene.loaded || go._scene == dontDestroyScene) return;
+            if (dontDestroyScene == null) dontDestroyScene = new SceneData { name = "DontDestroyOnLoad", buildIndex = -1 };
             go._scene.roots.Remove(go);
-            go._scene = ddol;
-            ddol.roots.Add(go);
+            go._scene = dontDestroyScene;
+            dontDestroyScene.roots.Add(go);
         }
 
         internal static void ScheduleDestroy(Object obj, float t) { destroys.Add((obj, Time._time + Math.Max(0f, t))); }
@@ -425,10 +425,10 @@ namespace UnityEngine
                 }
                 scenes.Clear();
             }
-            var sd = new SceneData { name = reg.name, buildIndex = reg.index };
-            scenes.Add(sd);
-            if (mode == LoadSceneMode.Single || ActiveScene == null || !ActiveScene.loaded) ActiveScene = sd;
-            building.Push(sd);
+            var scene = new SceneData { name = reg.name, buildIndex = reg.index };
+            scenes.Add(scene);
+            if (mode == LoadSceneMode.Single || ActiveScene == null || !ActiveScene.loaded) ActiveScene = scene;
+            building.Push(scene);
             try { reg.build?.Invoke(); }
             catch (Exception e) { Report(e); }
             finally { building.Pop(); }
@@ -459,9 +459,9 @@ namespace UnityEngine
                 if (warnMissing) Debug.LogError("Trying to Invoke method: " + type.Name + "." + name + " couldn't be called.");
                 return null;
             }
-            var ps = m.GetParameters();
+            var parameters = m.GetParameters();
             dispatching++;
-            try { return m.Invoke(target, ps.Length == 0 ? null : new[] { args != null && args.Length > 0 ? args[0] : null }); }
+            try { return m.Invoke(target, parameters.Length == 0 ? null : new[] { args != null && args.Length > 0 ? args[0] : null }); }
             catch (TargetInvocationException e) { Report(e.InnerException ?? e); }
             finally { dispatching--; }
             return null;
