@@ -28,15 +28,15 @@ namespace UnityEngine
             var clone = CloneTree(srcGo, map);
             foreach (var kv in map) if (kv.Key is Component c) CopyComponent(c, (Component)kv.Value, map);
             clone._name = srcGo._name + "(Clone)";
-            var st = srcGo._transform; var ct = clone._transform;
+            var sourceTransform = srcGo._transform; var cloneTransform = clone._transform;
             if (parent != null)
             {
-                ct._parent = parent;
-                parent._children.Add(ct);
+                cloneTransform._parent = parent;
+                parent._children.Add(cloneTransform);
             }
             else EngineHost.AddRoot(clone);
-            if (pos.HasValue) { ct.position = pos.Value; ct.rotation = rot.Value; }
-            else if (parent == null || worldStays) { ct.position = st.position; ct.rotation = st.rotation; }
+            if (pos.HasValue) { cloneTransform.position = pos.Value; cloneTransform.rotation = rot.Value; }
+            else if (parent == null || worldStays) { cloneTransform.position = sourceTransform.position; cloneTransform.rotation = sourceTransform.rotation; }
             EngineHost.UpdateActivation(clone);
             return map[original];
         }
@@ -53,16 +53,16 @@ namespace UnityEngine
             foreach (var c in src._components)
             {
                 if (c is Transform || c._destroyed) continue;
-                var n = (Component)Activator.CreateInstance(c.GetType(), true);
-                n._gameObject = go;
-                go._components.Add(n);
-                map[c] = n;
+                var copy = (Component)Activator.CreateInstance(c.GetType(), true);
+                copy._gameObject = go;
+                go._components.Add(copy);
+                map[c] = copy;
             }
             foreach (var ch in src._transform._children)
             {
-                var cc = CloneTree(ch._gameObject, map);
-                cc._transform._parent = go._transform;
-                go._transform._children.Add(cc._transform);
+                var childClone = CloneTree(ch._gameObject, map);
+                childClone._transform._parent = go._transform;
+                go._transform._children.Add(childClone._transform);
             }
             return go;
         }
@@ -110,39 +110,39 @@ namespace UnityEngine
         {
             result = value;
             if (value == null || value is string || value.GetType().IsValueType) return true;
-            if (value is Object o) { Object m; if (map.TryGetValue(o, out m)) result = m; return true; }
+            if (value is Object o) { Object mapped; if (map.TryGetValue(o, out mapped)) result = mapped; return true; }
             if (value is Delegate || depth > 10) return false;
             var type = value.GetType();
             if (value is Array arr && arr.Rank == 1)
             {
-                var na = Array.CreateInstance(type.GetElementType(), arr.Length);
+                var copy = Array.CreateInstance(type.GetElementType(), arr.Length);
                 for (int i = 0; i < arr.Length; i++)
                 {
-                    object e;
-                    if (!CloneValue(arr.GetValue(i), map, depth + 1, out e)) return false;
-                    na.SetValue(e, i);
+                    object element;
+                    if (!CloneValue(arr.GetValue(i), map, depth + 1, out element)) return false;
+                    copy.SetValue(element, i);
                 }
-                result = na;
+                result = copy;
                 return true;
             }
             if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
             {
-                var nl = (IList)Activator.CreateInstance(type);
+                var copy = (IList)Activator.CreateInstance(type);
                 if (!typeof(Delegate).IsAssignableFrom(type.GetGenericArguments()[0]))
                     foreach (var item in (IList)value)
                     {
-                        object e;
-                        if (!CloneValue(item, map, depth + 1, out e)) return false;
-                        nl.Add(e);
+                        object element;
+                        if (!CloneValue(item, map, depth + 1, out element)) return false;
+                        copy.Add(element);
                     }
-                result = nl;
+                result = copy;
                 return true;
             }
             if (SerializableClass(type))
             {
-                var n = New(type);
-                CopyFields(value, n, map, depth + 1);
-                result = n;
+                var copy = New(type);
+                CopyFields(value, copy, map, depth + 1);
+                result = copy;
                 return true;
             }
             return false;
@@ -173,9 +173,9 @@ namespace UnityEngine
                     else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(obj, Activator.CreateInstance(ft));
                     else if (!ft.IsAbstract && SerializableClass(ft))
                     {
-                        var n = New(ft);
-                        InitSerialized(n, depth + 1);
-                        f.SetValue(obj, n);
+                        var instance = New(ft);
+                        InitSerialized(instance, depth + 1);
+                        f.SetValue(obj, instance);
                     }
                 }
         }
