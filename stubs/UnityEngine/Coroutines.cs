@@ -39,10 +39,10 @@ namespace UnityEngine
 
     static class Coroutines
     {
-        class Inv { public MonoBehaviour owner; public string method; public double due; public int frame; }
+        class PendingInvoke { public MonoBehaviour owner; public string method; public double due; public int frame; }
 
         static readonly List<Coroutine> all = new List<Coroutine>();
-        static readonly List<Inv> invokes = new List<Inv>();
+        static readonly List<PendingInvoke> invokes = new List<PendingInvoke>();
 
         internal static void Reset() { all.Clear(); invokes.Clear(); }
 
@@ -72,9 +72,9 @@ namespace UnityEngine
                 catch (Exception e) { EngineHost.Report(e); co._done = true; return; }
                 if (co._done) return;
                 if (!moved) { co._stack.Pop(); continue; }
-                var cur = top.Current;
-                if (cur is IEnumerator e2 && !(cur is CustomYieldInstruction)) { co._stack.Push(e2); continue; }
-                co._wait = cur;
+                var current = top.Current;
+                if (current is IEnumerator nested && !(current is CustomYieldInstruction)) { co._stack.Push(nested); continue; }
+                co._wait = current;
                 co._waitFrame = Time.frameCount;
                 co._waitStart = Time._time;
                 return;
@@ -89,7 +89,7 @@ namespace UnityEngine
                 case WaitForSeconds w: return Time._time + 1e-6 >= co._waitStart + w._seconds;
                 case CustomYieldInstruction c: return !c.keepWaiting;
                 case AsyncOperation a: return a.isDone;
-                case Coroutine c2: return c2._done;
+                case Coroutine inner: return inner._done;
                 default: return true;
             }
         }
@@ -112,17 +112,17 @@ namespace UnityEngine
 
         internal static void Invoke(MonoBehaviour owner, string method, float time)
         {
-            invokes.Add(new Inv { owner = owner, method = method, due = Time._time + time, frame = Time.frameCount });
+            invokes.Add(new PendingInvoke { owner = owner, method = method, due = Time._time + time, frame = Time.frameCount });
         }
 
         internal static void TickInvokes()
         {
-            foreach (var i in invokes.ToArray())
+            foreach (var invoke in invokes.ToArray())
             {
-                if (!Object.Alive(i.owner)) { invokes.Remove(i); continue; }
-                if (i.frame >= Time.frameCount || Time._time + 1e-6 < i.due) continue;
-                invokes.Remove(i);
-                EngineHost.CallMethod(i.owner, i.method, null, true);
+                if (!Object.Alive(invoke.owner)) { invokes.Remove(invoke); continue; }
+                if (invoke.frame >= Time.frameCount || Time._time + 1e-6 < invoke.due) continue;
+                invokes.Remove(invoke);
+                EngineHost.CallMethod(invoke.owner, invoke.method, null, true);
             }
         }
     }
