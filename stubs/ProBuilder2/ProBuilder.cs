@@ -59,15 +59,15 @@ namespace ProBuilder2.MeshOperations
         // A width x height plane centred on the origin, facing axis, cut into widthCuts x heightCuts quads.
         public static pb_Object PlaneGenerator(float width, float height, int widthCuts, int heightCuts, Axis axis, bool smooth)
         {
-            int wc = Mathf.Max(1, widthCuts), hc = Mathf.Max(1, heightCuts);
+            int columns = Mathf.Max(1, widthCuts), rows = Mathf.Max(1, heightCuts);
             var vertices = new List<Vector3>();
             var faces = new List<pb_Face>();
-            for (int y = 0; y < hc; y++)
+            for (int y = 0; y < rows; y++)
             {
-                for (int x = 0; x < wc; x++)
+                for (int x = 0; x < columns; x++)
                 {
-                    float x0 = width * x / wc - width / 2f, x1 = width * (x + 1) / wc - width / 2f;
-                    float y0 = height * y / hc - height / 2f, y1 = height * (y + 1) / hc - height / 2f;
+                    float x0 = width * x / columns - width / 2f, x1 = width * (x + 1) / columns - width / 2f;
+                    float y0 = height * y / rows - height / 2f, y1 = height * (y + 1) / rows - height / 2f;
                     int i = vertices.Count;
                     vertices.Add(Place(x0, y0, axis));
                     vertices.Add(Place(x1, y0, axis));
