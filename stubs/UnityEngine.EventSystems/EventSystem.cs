@@ -1,4 +1,4 @@
-// Stand-in for Unity's UnityEngine.EventSystems: the event system's selection, event data and UIBehaviour.
+// Stand-in for Unity's UnityEngine.EventSystems: the current event system (a selection is not kept), event data and UIBehaviour.
 using System.Collections.Generic;
 
 namespace UnityEngine.EventSystems

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): AudioClip and AudioSource; values kept, no sound.
+// Stand-in for the Unity engine (UnityEngine, UnityEngine.Audio): AudioClip, AudioSource and the audio mixer; values kept, no sound.
 using System;
 using UnityEngine.Audio;
 
