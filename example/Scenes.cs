@@ -275,17 +275,17 @@ namespace Example
             var go = Ui("TrackItem", parent);
             var item = Add<MenuTrackItem>(go);
             item.TrackButton = Btn("TrackButton", go, (UnityEngine.Events.UnityAction)null);
-            var b = item.TrackButton.gameObject;
-            item.TrackNumber = Txt("Number", Ui("NumberHolder", b));
-            item.TrackName = Txt("Name", b);
-            item.TrackBestTime = Txt("BestTime", b);
-            item.TrackImage = Add<RawImage>(Ui("Image", b));
-            item.Star1 = Txt("Star1", b, "*").gameObject;
-            item.Star2 = Txt("Star2", b, "*").gameObject;
-            item.Star3 = Txt("Star3", b, "*").gameObject;
-            item.LockObject = Txt("Lock", b, "(locked)").gameObject;
-            item.CollectableTrackObject = Txt("Collectables", b, "(coins)").gameObject;
-            item.DevGhostObject = Txt("DevGhost", b, "(dev ghost beaten)").gameObject;
+            var button = item.TrackButton.gameObject;
+            item.TrackNumber = Txt("Number", Ui("NumberHolder", button));
+            item.TrackName = Txt("Name", button);
+            item.TrackBestTime = Txt("BestTime", button);
+            item.TrackImage = Add<RawImage>(Ui("Image", button));
+            item.Star1 = Txt("Star1", button, "*").gameObject;
+            item.Star2 = Txt("Star2", button, "*").gameObject;
+            item.Star3 = Txt("Star3", button, "*").gameObject;
+            item.LockObject = Txt("Lock", button, "(locked)").gameObject;
+            item.CollectableTrackObject = Txt("Collectables", button, "(coins)").gameObject;
+            item.DevGhostObject = Txt("DevGhost", button, "(dev ghost beaten)").gameObject;
             item.LeaderboardObject = Ui("Leaderboard", go);
             item.RankintText = Txt("Rank", Btn("LeaderboardButton", item.LeaderboardObject, item, "ButtonOpenGameCenter", "Locale.Scores").gameObject);
             var gate = Ui("StarGate", go);
@@ -371,7 +371,7 @@ namespace Example
             return active ? go : Off(go);
         }
 
-        static Ricimi.Popup P(GameObject go)
+        static Ricimi.Popup PopupOf(GameObject go)
         {
             return go.GetComponent<Ricimi.Popup>();
         }
@@ -382,20 +382,20 @@ namespace Example
             var localization = Add<MenuLocalization>(root);
             localization.StartsWithString = "Locale.";
             localization.IsPopUp = true;
-            var c = Add<MenuPopUpContainer>(root);
-            c.PopUpCamera = Obj("PopUpCamera", root, typeof(Camera)).GetComponent<Camera>();
+            var container = Add<MenuPopUpContainer>(root);
+            container.PopUpCamera = Obj("PopUpCamera", root, typeof(Camera)).GetComponent<Camera>();
 
             var noAds = Pop("NoAdsPopup", root, true);
-            c.NoAdsPopup = P(noAds);
+            container.NoAdsPopup = PopupOf(noAds);
             var noAdsButton = Btn("NoAds", noAds, () => MenuPopUpContainer.Instance.ButtonNoAds(), "Locale.RemoveAds");
-            c.NoAdsPrize = Txt("NoAdsPrize", Ui("PriceRow", noAdsButton.gameObject));
-            c.NoAdsText = Txt("AdInTries", noAds);
-            c.NoAdsTrialText = Txt("TrialTime", Off(Ui("Trial", noAds)));
-            c.AnyPurchaseWillRemoveAds = Txt("Locale.AnyPurchase", noAds);
-            Btn("Close", noAds, () => c.NoAdsPopup.Close(), "Locale.Close");
+            container.NoAdsPrize = Txt("NoAdsPrize", Ui("PriceRow", noAdsButton.gameObject));
+            container.NoAdsText = Txt("AdInTries", noAds);
+            container.NoAdsTrialText = Txt("TrialTime", Off(Ui("Trial", noAds)));
+            container.AnyPurchaseWillRemoveAds = Txt("Locale.AnyPurchase", noAds);
+            Btn("Close", noAds, () => container.NoAdsPopup.Close(), "Locale.Close");
 
             var language = Pop("LanguagePopUp", root);
-            c.LanguagePopUp = P(language);
+            container.LanguagePopUp = PopupOf(language);
             Txt("Locale.Language", language);
             var lp = Add<LanguagePopUp>(language);
             var localeButton = Btn("LanguageButton", Ui("List", language), (UnityEngine.Events.UnityAction)null);
@@ -412,7 +412,7 @@ namespace Example
             Panel(language, InMenu.Language, languageClose, languageClose);
 
             var credits = Pop("Credits", root);
-            c.Credits = P(credits);
+            container.Credits = PopupOf(credits);
             var creditsUi = Add<CreditsPopUp>(credits);
             Txt("Locale.CreditsText", credits);
             var soundCloud = Btn("SoundCloud", credits, creditsUi.SoundCloud, "SoundCloud");
@@ -420,7 +420,7 @@ namespace Example
             Panel(credits, InMenu.GenericPopUp, creditsClose, soundCloud, creditsClose);
 
             var carPopup = Pop("CarPopup", root, true);
-            c.CarPopup = P(carPopup);
+            container.CarPopup = PopupOf(carPopup);
             Txt("Locale.Cars", carPopup);
             var cmu = Add<CarModifierUi>(carPopup);
             cmu.CarRootItem = CarItem(Ui("List", carPopup));
@@ -430,7 +430,7 @@ namespace Example
             cmu._panel = Panel(carPopup, InMenu.CarSelect, carClose, carClose);
 
             var testDrive = Pop("TestDrivePopup", root);
-            c.TestDrivePopup = P(testDrive);
+            container.TestDrivePopup = PopupOf(testDrive);
             var trial = Add<CarTrialUi>(testDrive);
             Txt("Locale.TestDriveInfo", testDrive);
             trial.MenuCar = MenuCar(testDrive);
@@ -440,7 +440,7 @@ namespace Example
             Panel(testDrive, InMenu.GenericPopUp, testClose, watch, testClose);
 
             var carIap = Pop("CarIapPopup", root);
-            c.CarIapPopup = P(carIap);
+            container.CarIapPopup = PopupOf(carIap);
             var iap = Add<CarIapUi>(carIap);
             Txt("Locale.BuyCarInfo", carIap);
             iap.MenuCar = MenuCar(carIap);
@@ -450,7 +450,7 @@ namespace Example
             Panel(carIap, InMenu.GenericPopUp, iapClose, buyCar, iapClose);
 
             var noInternet = Pop("NoInternetPopup", root);
-            c.NoInternetPopup = P(noInternet);
+            container.NoInternetPopup = PopupOf(noInternet);
             var ni = Add<NoInternetUi>(noInternet);
             Txt("Locale.NoInternet", noInternet);
             var buyNoAds = Btn("BuyNoAds", noInternet, ni.ButtonBuyNoAds, "Locale.RemoveAds");
@@ -460,7 +460,7 @@ namespace Example
             Panel(noInternet, InMenu.GenericPopUp, niClose, buyNoAds, niClose);
 
             var loading = Pop("GhostLoadingPopup", root);
-            c.GhostLoadingPopup = P(loading);
+            container.GhostLoadingPopup = PopupOf(loading);
             var gl = Add<GhostLoadingPopUp>(loading);
             gl.LoadingText = Txt("LoadingText", loading);
             var loadingClose = Btn("Close", loading, gl.CloseButton, "Locale.Close");
@@ -468,21 +468,21 @@ namespace Example
             Panel(loading, InMenu.GenericPopUp, loadingClose, loadingClose);
 
             var error = Pop("GhostErrorPopup", root);
-            c.GhostErrorPopup = P(error);
+            container.GhostErrorPopup = PopupOf(error);
             var ge = Add<GhostErrorPopUp>(error);
             ge.ErrorText = Txt("ErrorText", error);
             var errorClose = Btn("Close", error, ge.CloseButton, "Locale.Close");
             Panel(error, InMenu.GenericPopUp, errorClose, errorClose);
 
             var share = Pop("GhostSharePopup", root);
-            c.GhostSharePopup = P(share);
+            container.GhostSharePopup = PopupOf(share);
             Txt("Locale.GhostShareInfo", share);
-            var send = Btn("SendGhost", share, c.ButtonSendGhost, "Locale.SendGhost");
+            var send = Btn("SendGhost", share, container.ButtonSendGhost, "Locale.SendGhost");
             var shareClose = Close(share);
             Panel(share, InMenu.GenericPopUp, shareClose, send, shareClose);
 
             var victory = Pop("GhostVictoryPopup", root);
-            c.GhostVictoryPopup = P(victory);
+            container.GhostVictoryPopup = PopupOf(victory);
             var gb = Add<GhostBeatedPopUp>(victory);
             Txt("Locale.GhostBeaten", victory);
             gb.TimeDiffText = Txt("TimeDiff", victory);
@@ -491,26 +491,26 @@ namespace Example
             Panel(victory, InMenu.GenericPopUp, victoryClose, challenge, victoryClose);
 
             var gameEnd = Pop("GameEndPopup", root);
-            c.GameEndPopup = P(gameEnd);
+            container.GameEndPopup = PopupOf(gameEnd);
             Txt("Locale.GameEnd", gameEnd);
             var endClose = Close(gameEnd);
             Panel(gameEnd, InMenu.GenericPopUp, endClose, endClose);
 
             var dev = Pop("DevModePopup", root);
-            c.DevModePopup = P(dev);
+            container.DevModePopup = PopupOf(dev);
             Txt("Locale.DevGhostInfo", dev);
-            var race = Btn("RaceDevGhost", dev, () => c.DevGhostButton(true), "Locale.RaceDevGhost");
-            var skip = Btn("NoThanks", dev, () => c.DevGhostButton(false), "Locale.NoThanks");
+            var race = Btn("RaceDevGhost", dev, () => container.DevGhostButton(true), "Locale.RaceDevGhost");
+            var skip = Btn("NoThanks", dev, () => container.DevGhostButton(false), "Locale.NoThanks");
             Panel(dev, InMenu.DevGhost, skip, race, skip);
 
             var devBeaten = Pop("DevModeBeatenPopup", root);
-            c.DevModeBeatenPopup = P(devBeaten);
+            container.DevModeBeatenPopup = PopupOf(devBeaten);
             Txt("Locale.DevGhostBeaten", devBeaten);
             var devClose = Close(devBeaten);
             Panel(devBeaten, InMenu.GenericPopUp, devClose, devClose);
 
             var purchase = Pop("PurchasePopup", root);
-            c.PurchasePopup = P(purchase);
+            container.PurchasePopup = PopupOf(purchase);
             var pp = Add<PurchasePopUp>(purchase);
             Txt("Locale.Shop", purchase);
             var ppNoAds = Btn("NoAds", purchase, pp.ButtonNoAds, "Locale.RemoveAds");
@@ -521,7 +521,7 @@ namespace Example
             Panel(purchase, InMenu.GenericPopUp, ppClose, ppNoAds, ppAll, ppClose);
 
             var chapter = Pop("PurchaseChapterPopup", root);
-            c.PurchaseChapterPopup = P(chapter);
+            container.PurchaseChapterPopup = PopupOf(chapter);
             var pc = Add<PurchaseChapterPopUp>(chapter);
             Txt("Locale.BuyChapter", chapter);
             pc.Chapter3Image = Add<Image>(Ui("Preview", chapter));
@@ -534,7 +534,7 @@ namespace Example
             Panel(chapter, InMenu.GenericPopUp, pcClose, pcChapter, pcAll, pcClose);
 
             var info = Off(Ui("Info", root, typeof(Animator)));
-            c.InfoPopUp = Txt("InfoText", info);
+            container.InfoPopUp = Txt("InfoText", info);
             var cover = Off(Ui("LoadingCover", root));
             Txt("Locale.Loading", cover);
             return cover;
