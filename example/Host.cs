@@ -77,13 +77,13 @@ namespace Example
         public const string Help = "commands: wait S | click NAME | press NAME | hold NAME | release NAME | axis NAME VALUE | screen | inspect NAME[.member...] | gizmos | net on|off | answer yes|no | open URL | quit";
 
         static HostSettings _settings;
-        static int _errors;
+        static int _reportedExceptions;
 
         public static void Start(HostSettings settings, TextWriter output)
         {
             _settings = settings;
             EngineHost.Reset();
-            _errors = 0;
+            _reportedExceptions = 0;
             Directory.CreateDirectory(settings.SaveFolder);
             Application.persistentDataPath = settings.SaveFolder;
             Application.platform = settings.Platform;
@@ -184,9 +184,9 @@ namespace Example
                 EngineHost.Exceptions.Add(e is TargetInvocationException && e.InnerException != null ? e.InnerException : e);
             }
             for (var i = 0; i < frames && !EngineHost.QuitRequested; i++) EngineHost.Step();
-            for (; _errors < EngineHost.Exceptions.Count; _errors++)
+            for (; _reportedExceptions < EngineHost.Exceptions.Count; _reportedExceptions++)
             {
-                var e = EngineHost.Exceptions[_errors];
+                var e = EngineHost.Exceptions[_reportedExceptions];
                 var at = (e.StackTrace ?? string.Empty).Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l.Length > 0);
                 output.WriteLine("exception: " + e.GetType().Name + ": " + e.Message + (at != null ? " " + at : string.Empty));
             }
@@ -324,9 +324,9 @@ namespace Example
         static bool OutOfView(Transform t)
         {
             var panel = t.GetComponent<MenuPanel>();
-            var popup = t.GetComponent<Animator>();
-            return panel != null && panel.ActiveContent != null && (!panel.IsActive || popup.GetCurrentAnimatorStateInfo(0).IsName("HomeOff") || popup.GetCurrentAnimatorStateInfo(0).IsName("OptionsOff"))
-                || t.GetComponent<Ricimi.Popup>() != null && popup != null && !popup.GetCurrentAnimatorStateInfo(0).IsName("Open");
+            var animator = t.GetComponent<Animator>();
+            return panel != null && panel.ActiveContent != null && (!panel.IsActive || animator.GetCurrentAnimatorStateInfo(0).IsName("HomeOff") || animator.GetCurrentAnimatorStateInfo(0).IsName("OptionsOff"))
+                || t.GetComponent<Ricimi.Popup>() != null && animator != null && !animator.GetCurrentAnimatorStateInfo(0).IsName("Open");
         }
 
         static string PathOf(Transform t)

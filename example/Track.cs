@@ -95,18 +95,18 @@ namespace Example
             {
                 var trigger = At(Obj(i == 0 ? "Start" : i == points.Count - 1 ? "Goal" : "Checkpoint" + i, circuit), 0f, 0f, points[i]);
                 Box(trigger, new Vector3(0f, 1f, 0f), new Vector3(30f, 4f, 1f), true);
-                var tt = Add<TrackTrigger>(trigger);
-                tt.Id = i;
-                tt.IsGoal = i == points.Count - 1;
+                var trackTrigger = Add<TrackTrigger>(trigger);
+                trackTrigger.Id = i;
+                trackTrigger.IsGoal = i == points.Count - 1;
             }
             Add<TrackDetails>(Obj("Details", root)).SpeedValue = 12f;
 
             var car = Car(root, 1, 0f);
             for (var i = 0; i < data.Ai; i++) Car(root, i + 2, 2.5f * (i + 1));
 
-            var goalText = Obj("GoalAnimator", root, typeof(Animator));
-            Add<GoalAnimator>(goalText);
-            Mesh("GoalText", goalText, string.Empty);
+            var goalAnimator = Obj("GoalAnimator", root, typeof(Animator));
+            Add<GoalAnimator>(goalAnimator);
+            Mesh("GoalText", goalAnimator, string.Empty);
 
             var props = Obj("Props", root);
             var barrel = At(Obj("Barrel", props), 1.6f, 0.01f, goal * 0.3f);
