@@ -6,7 +6,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class MenuJobTests
+    public class UnlocksAndSettingsTests
     {
         static void Best(string scene, float time)
         {

@@ -8,7 +8,7 @@ namespace Tests
     /// <summary>
     /// The menus and the race: launch, chapters, track list, a race and what runs in it.
     /// </summary>
-    public class RaceJobTests
+    public class MenuAndRaceTests
     {
         static void Best(float time, params string[] scenes)
         {

@@ -12,7 +12,7 @@ using Xunit;
 
 namespace Tests
 {
-    public class ExtraJobTests
+    public class GhostsInputAndPresentationTests
     {
         const string ShareLink = "https://ghostshare.example/bestrallyshare/?f=";
         static readonly string[] Drive = { "wait 7", "press Right", "wait 2", "press Left", "wait 8" };
