@@ -22,10 +22,7 @@ public class CustomAnalytics : UnityEngine.MonoBehaviour
 	public static string AdCoins = "AD_Coins";
 	public static string AdStar = "AD_Star";
 	public static string AdInterstitial = "AD_Interstitial";
-	/// <summary>
-	/// The constant name and the sent string differ; the string is what reports group by.
-	/// </summary>
-	public static string AdInterstitial2 = "AD_InterstitialForTries";
+	public static string AdInterstitialForTries = "AD_InterstitialForTries";
 
 	public static string AdTreasure = "AD_Treasure";
 	

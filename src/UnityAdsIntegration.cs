@@ -54,7 +54,7 @@ public class UnityAdsIntegration : MonoBehaviour
         }
 
         GameDataController.Save(RemoteSettingLoader.AdCounter, TriesKey);
-        LogEvent(CustomAnalytics.AdInterstitial2);
+        LogEvent(CustomAnalytics.AdInterstitialForTries);
         Show(InterstitialPlacement, result =>
         {
             var list = CurrentTrackList();
