@@ -38,7 +38,7 @@ public class MenuAchievementScrollList : MonoBehaviour {
 		// list is rebuilt rather than appended to.
 		foreach (MenuAchievementItem item in MenuItem.transform.parent.GetComponentsInChildren<MenuAchievementItem>()) {
 			if (item.gameObject.name.Contains("Clone")) {
-				UnityEngine.Object.Destroy(item.gameObject);
+				Destroy(item.gameObject);
 			}
 		}
 		int count = AchievementController.Instance.Achievements.Count;
@@ -49,13 +49,13 @@ public class MenuAchievementScrollList : MonoBehaviour {
 		_panel.Inputs.InObjects = new GameObject[count];
 		for (int i = 0; i < count; i++) {
 			AchievementController.LocalAchievement achievement = AchievementController.Instance.Achievements[i];
-			MenuAchievementItem menuAchievementItem = UnityEngine.Object.Instantiate(MenuItem, MenuItem.transform.parent);
+			MenuAchievementItem menuAchievementItem = Instantiate(MenuItem, MenuItem.transform.parent);
 			menuAchievementItem.UpdateDetails(achievement, i);
-			menuAchievementItem.gameObject.SetActive(value: true);
+			menuAchievementItem.gameObject.SetActive(true);
 			_panel.Inputs.InObjects[i] = menuAchievementItem.gameObject;
 			_items[i] = menuAchievementItem;
 		}
-		MenuItem.gameObject.SetActive(value: false);
+		MenuItem.gameObject.SetActive(false);
 		StartCoroutine(MoveScroller());
 	}
 
@@ -81,7 +81,7 @@ public class MenuAchievementScrollList : MonoBehaviour {
 			// On TV the Game Center button is hidden and the top panel keeps only its first input
 			// object.
 			if (DeviceSettings.RunningOnTV) {
-				GcButton.SetActive(value: false);
+				GcButton.SetActive(false);
 				GameObject firstInput = _topPanel.Inputs.InObjects[0];
 				_topPanel.Inputs.InObjects = new GameObject[1];
 				_topPanel.Inputs.InObjects[0] = firstInput;

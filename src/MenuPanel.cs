@@ -28,7 +28,7 @@ public class MenuPanel : MonoBehaviour {
 		}
 		// Only an active panel with input objects takes focus, and only after the input controller
 		// exists.
-		if (IsActive && Inputs != null && Inputs.InObjects != null && Inputs.InObjects.Length > 0 && !(CustomInputController.Instance == null)) {
+		if (IsActive && Inputs != null && Inputs.InObjects != null && Inputs.InObjects.Length > 0 && CustomInputController.Instance != null) {
 			CustomInputController.Instance.SetCurrentButtons(this, 0);
 			// A main-type panel clears every other stacked input panel.
 			if (Inputs.InMenu == CustomInputController.InputMenu.Main) {
