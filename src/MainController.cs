@@ -104,7 +104,7 @@ public class MainController : ControllerBase {
 		}
 		// _selectedMode becomes 1 once a chapter is entered and is 0 until then, so it is cast to
 		// a GameMode by its number.
-		GameMode mode = (GameMode)System.Enum.ToObject(typeof(GameMode), _selectedMode);
+		GameMode mode = (GameMode)_selectedMode;
 		SceneLoader.Instance.Mode = mode;
 		// track indexes the chosen chapter's scene list; StartLevel passes 0, so the chapter must
 		// contain at least one scene.

@@ -419,7 +419,6 @@ public class SceneLoader : MonoBehaviour
     public int CalculateStarCountForGroup(int group)
     {
         var count = 0;
-        #region GROUP 1
         var groupScenes = GetGroupScenes(group);
         for (int i = 0; i < groupScenes.Count; i++)
         {
@@ -431,7 +430,6 @@ public class SceneLoader : MonoBehaviour
             count += levelTime > 0 && levelTime <= gs.Target2 ? 1 : 0;
             count += levelTime > 0 && levelTime <= gs.Target3 ? 1 : 0;
         }
-            #endregion
 
         return count;
     }
