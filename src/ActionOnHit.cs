@@ -15,7 +15,7 @@ public class ActionOnHit : ResetObject
     private float timeFromHit;
     private Vector3 objectScale;
     private bool hit;
-    private bool destroyEffects;
+    private bool effectsHidden;
 
     public bool coin;
     private Collider itemCollider;
@@ -46,8 +46,8 @@ public class ActionOnHit : ResetObject
         if (timeFromHit > timeToReaction)
         {
             // Hide effects run once after timeToReaction.
-            if (!destroyEffects) HideEffects();
-            destroyEffects = true;
+            if (!effectsHidden) HideEffects();
+            effectsHidden = true;
         }
 
         if (timeFromHit > timeToDisable)
@@ -138,7 +138,7 @@ public class ActionOnHit : ResetObject
         gameObject.SetActive(true);
 
         hit = false;
-        destroyEffects = false;
+        effectsHidden = false;
         timeFromHit = 0;
 
         itemCollider.enabled = true;

@@ -42,9 +42,9 @@ public class CarTrails : MonoBehaviour {
 
 		for (int i = 0; i < Poolsize; i++) {
 			var newObj = Instantiate(TrailPrefab, TrailPrefab.transform.position, TrailPrefab.transform.rotation, TrailPrefab.transform.parent);
-			var script = newObj.GetComponent<TrailRenderer>();
-			script.enabled = false;
-			_pool.Add(script);
+			var trail = newObj.GetComponent<TrailRenderer>();
+			trail.enabled = false;
+			_pool.Add(trail);
 		}
 
 		// The prefab only serves as a position template once the pool exists.

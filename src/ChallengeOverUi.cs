@@ -59,7 +59,6 @@ public class ChallengeOverUi : MonoBehaviour
 
         BestTime.text = string.Format("{0}", bestTime > 0 ? Utils.FormatTime(bestTime) : "-");
 
-        var oldBestTime = bestTime;
         var starCount = 0;
 
         RacenameText.text = hasCurrent ? (SceneLoader.Instance.Current.VisibleName) : string.Empty;
@@ -106,7 +105,7 @@ public class ChallengeOverUi : MonoBehaviour
         Lap1TimeText.transform.parent.gameObject.SetActive(false);
 
         // A record is flagged only when the lap time equals the best time read from storage above.
-        _newRecord = lap1Time == oldBestTime;
+        _newRecord = lap1Time == bestTime;
 
         // True when the lap beat a loaded ghost time. Once _challengePopUpOnce is set, it stays
         // false for later calls on this instance.
@@ -132,9 +131,9 @@ public class ChallengeOverUi : MonoBehaviour
 
                 if (_newRecord)
                 {
-                    // When _newRecord holds, oldBestTime equals the lap time, so the lap time is
+                    // When _newRecord holds, bestTime equals the lap time, so the lap time is
                     // what gets posted.
-                    GameCenter.Instance.PostScore(oldBestTime, leaderboardName);
+                    GameCenter.Instance.PostScore(bestTime, leaderboardName);
                 }
 
                 LeaderboarGameObject.SetActive(true);

@@ -15,7 +15,7 @@ public class Coin : ResetObject
     private float timeFromHit;
     private Vector3 objectScale;
     private bool hit;
-    private bool destroyEffects;
+    private bool effectsHidden;
     private BoxCollider itemCollider;
     private Vector3 _pos;
     private Quaternion _rot;
@@ -41,8 +41,8 @@ public class Coin : ResetObject
         if (timeFromHit > timeToReaction)
         {
             // The flag makes the hide effects fire once, not every frame after timeToReaction.
-            if (!destroyEffects) HideEffects();
-            destroyEffects = true;
+            if (!effectsHidden) HideEffects();
+            effectsHidden = true;
         }
 
         if (timeFromHit > timeToDisable)
@@ -115,7 +115,7 @@ public class Coin : ResetObject
         gameObject.SetActive(true);
 
         hit = false;
-        destroyEffects = false;
+        effectsHidden = false;
         timeFromHit = 0;
 
         itemCollider.enabled = true;
